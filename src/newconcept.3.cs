@@ -145,11 +145,11 @@ namespace NewConcept
                     int agreeCount = (int)selectAgr["data"][0]["num"];
                     if (agreeCount == 0)
                     {
-                        pictureBox7.Image = Image.FromFile(Application.StartupPath + "\\image\\agree_no.png");
+                        pictureBox7.Image = Image.FromFile(Application.StartupPath + "/image/agree_no.png");
                     }
                     else
                     {
-                        pictureBox7.Image = Image.FromFile(Application.StartupPath + "\\image\\agree.png");
+                        pictureBox7.Image = Image.FromFile(Application.StartupPath + "/image/agree.png");
                     }
                 };
                 tableLayoutPanel18.Controls.Add(img);
@@ -248,11 +248,11 @@ namespace NewConcept
                    int agreeCount = (int)selectAgr["data"][0]["num"];
                    if (agreeCount == 0)
                    {
-                       pictureBox7.Image = Image.FromFile(Application.StartupPath + "\\image\\agree_no.png");
+                       pictureBox7.Image = Image.FromFile(Application.StartupPath + "/image/agree_no.png");
                    }
                    else
                    {
-                       pictureBox7.Image = Image.FromFile(Application.StartupPath + "\\image\\agree.png");
+                       pictureBox7.Image = Image.FromFile(Application.StartupPath + "/image/agree.png");
                    }
                };
                 userName.Font = new System.Drawing.Font("楷体", 8F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
@@ -700,7 +700,7 @@ namespace NewConcept
                 label13.Tag = "配音中";
                 list.Add(start);
                 startRecording();
-                label13.Image = Image.FromFile(Application.StartupPath + "\\image\\luyin.png");
+                label13.Image = Image.FromFile(Application.StartupPath + "/image/luyin.png");
                 axWindowsMediaPlayer1.Ctlcontrols.currentPosition = start;
                 axWindowsMediaPlayer1.Ctlcontrols.play();
                 axWindowsMediaPlayer1.settings.mute = true;
@@ -758,7 +758,7 @@ namespace NewConcept
                 axWindowsMediaPlayer1.Ctlcontrols.pause();
 
                 label8.Text = yingwen;
-                label13.Image = Image.FromFile(Application.StartupPath + "\\image\\yuyin.png");
+                label13.Image = Image.FromFile(Application.StartupPath + "/image/yuyin.png");
                 label13.Text = "";
                 label13.Tag = "录音";
                 label17.Show();

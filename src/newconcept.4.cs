@@ -109,7 +109,7 @@ namespace NewConcept
                 axWindowsMediaPlayer1.Ctlcontrols.pause();
                 this.time.Close();
                 this.time.Dispose();
-                label13.Image = Image.FromFile(Application.StartupPath + "\\image\\yuyin.png");
+                label13.Image = Image.FromFile(Application.StartupPath + "/image/yuyin.png");
                 label13.Tag = "录音";
 
                 // Recording must be stopped and saved before evaluation, because Speech_Evaluation
@@ -799,7 +799,7 @@ namespace NewConcept
                 label.TextAlign = ContentAlignment.BottomCenter;
                 label.Click += new EventHandler(label27_Click_1);
                 label.Cursor = Cursors.Hand;
-                label.Image = Image.FromFile(Application.StartupPath + "\\image\\word2.png");
+                label.Image = Image.FromFile(Application.StartupPath + "/image/word2.png");
                 label.ImageAlign = ContentAlignment.TopCenter;
                 tableLayoutPanel13.Controls.Add(label);
             }
@@ -808,7 +808,7 @@ namespace NewConcept
 
                 Label label = new Label();
                 label.Anchor = AnchorStyles.None;
-                label.Image = Image.FromFile(Application.StartupPath + "\\image\\word1.png");
+                label.Image = Image.FromFile(Application.StartupPath + "/image/word1.png");
                 label.ImageAlign = ContentAlignment.TopCenter;
                 label.Font = new Font("楷体", 12F);
                 label.ForeColor = Color.White;

@@ -95,7 +95,7 @@ namespace NewConcept
                 labelDef.Font = new System.Drawing.Font("楷体", 14F);
                 labelDef.BackColor = System.Drawing.Color.Transparent;
                 labelDef.Size = new System.Drawing.Size(235, 50);
-                labelDef.Image = Image.FromFile(Application.StartupPath + "\\image\\fanyi.png");
+                labelDef.Image = Image.FromFile(Application.StartupPath + "/image/fanyi.png");
                 labelDef.ImageAlign = ContentAlignment.MiddleRight;
                 labelDef.TabIndex = 0;
                 labelDef.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
@@ -224,12 +224,12 @@ namespace NewConcept
             if (num == 0)
             {
                 label43.Name = "收藏";
-                label43.Image = Image.FromFile(Application.StartupPath + "\\image\\wsc1.png");
+                label43.Image = Image.FromFile(Application.StartupPath + "/image/wsc1.png");
             }
             else
             {
                 label43.Name = "取消收藏";
-                label43.Image = Image.FromFile(Application.StartupPath + "\\image\\wsc2.png");
+                label43.Image = Image.FromFile(Application.StartupPath + "/image/wsc2.png");
             }
 
         }
@@ -249,7 +249,7 @@ namespace NewConcept
             {
                 timeNext.Stop();
                 label44_0.Name = "label44_0";
-                label44_0.Image = Image.FromFile(Application.StartupPath + "\\image\\bf1_gaitubao_75x25.png");
+                label44_0.Image = Image.FromFile(Application.StartupPath + "/image/bf1_gaitubao_75x25.png");
                 MessageBox.Show("没有数据了!");
                
             }
@@ -285,12 +285,12 @@ namespace NewConcept
                 if (num == 0)
                 {
                     label43.Name = "收藏";
-                    label43.Image = Image.FromFile(Application.StartupPath + "\\image\\wsc1.png");
+                    label43.Image = Image.FromFile(Application.StartupPath + "/image/wsc1.png");
                 }
                 else
                 {
                     label43.Name = "取消收藏";
-                    label43.Image = Image.FromFile(Application.StartupPath + "\\image\\wsc2.png");
+                    label43.Image = Image.FromFile(Application.StartupPath + "/image/wsc2.png");
                 }
                 currentPage++;
                
@@ -336,12 +336,12 @@ namespace NewConcept
                 if (num == 0)
                 {
                     label43.Name = "收藏";
-                    label43.Image = Image.FromFile(Application.StartupPath + "\\image\\wsc1.png");
+                    label43.Image = Image.FromFile(Application.StartupPath + "/image/wsc1.png");
                 }
                 else
                 {
                     label43.Name = "取消收藏";
-                    label43.Image = Image.FromFile(Application.StartupPath + "\\image\\wsc2.png");
+                    label43.Image = Image.FromFile(Application.StartupPath + "/image/wsc2.png");
                 }
 
             }
@@ -360,7 +360,7 @@ namespace NewConcept
             // autoplay runs.
             if (label44_0.Name == "label44_0")
             {
-                label44_0.Image = Image.FromFile(Application.StartupPath + "\\image\\bf2_gaitubao_75x25.png");
+                label44_0.Image = Image.FromFile(Application.StartupPath + "/image/bf2_gaitubao_75x25.png");
                 label44_0.Name = "label44_1";
                 System.Timers.Timer t = new System.Timers.Timer();
                 timeNext = t;//实例化Timer类，设置间隔时间为3000毫秒（即3秒）；   
@@ -378,7 +378,7 @@ namespace NewConcept
             else
             {
                 label44_0.Name = "label44_0";
-                label44_0.Image = Image.FromFile(Application.StartupPath + "\\image\\bf1_gaitubao_75x25.png");
+                label44_0.Image = Image.FromFile(Application.StartupPath + "/image/bf1_gaitubao_75x25.png");
                  // Name only becomes "label44_1" in the start branch, which also sets timeNext, so
                  // timeNext is set whenever this branch runs.
                  timeNext.Stop();
@@ -820,7 +820,7 @@ namespace NewConcept
             labelExp1.Text = exp;
             labelExp1.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             labelExp1.Size = new System.Drawing.Size(450, 50);
-            labelExp1.Image = Image.FromFile(Application.StartupPath + "\\image\\bg_gray.png");
+            labelExp1.Image = Image.FromFile(Application.StartupPath + "/image/bg_gray.png");
             labelExp1.Click += new EventHandler(label40_Click);
             labelExp1.Cursor = Cursors.Hand;
            
@@ -855,7 +855,7 @@ namespace NewConcept
                 labelN.Size = new System.Drawing.Size(450, 50);
                 labelN.Click += new EventHandler(label40_Click);
                
-                labelN.Image = Image.FromFile(Application.StartupPath + "\\image\\bg_gray.png");
+                labelN.Image = Image.FromFile(Application.StartupPath + "/image/bg_gray.png");
                 labelN.Cursor = Cursors.Hand;
                 labels[i] = labelN;
             }

@@ -15,26 +15,15 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Runtime.InteropServices;
 using System.Runtime.Remoting.Messaging;
-using NewConcept.bean;
 using NewConcept.common;
-using NewConcept.Configure;
-using PrimaryEnglish.draw;
-using PrimaryEnglish.Dubbing;
-using PrimaryEnglish.mutual;
 using System.Data;
-using NewConcept.MD5;
 using System.Security.Policy;
 using System.Runtime.InteropServices.ComTypes;
-using PrimaryEnglish.Bean;
 using System.Web.Script.Serialization;
-using sun;
 using System.Threading;
 using System.Drawing.Imaging;
-using PrimaryEnglish.grammer;
-using PrimaryEnglish.listening;
 using NewConcept;
 using System.Drawing.Drawing2D;
-using runapp;
 using System.Runtime;
 using AutoUpdaterDotNET;
 using System.Diagnostics.Eventing.Reader;
@@ -56,7 +45,7 @@ namespace NewConcept
             lableNext.BackColor = Color.Transparent;
             lableNext.Font = new Font("楷体", 15F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(134)));
             lableNext.ForeColor = Color.White;
-            lableNext.Image = Image.FromFile(Application.StartupPath + @"\image\next.png");
+            lableNext.Image = Image.FromFile(Application.StartupPath + @"/image/next.png");
             lableNext.Size = new Size(111, 43);
             lableNext.Click += new System.EventHandler(this.label29_Click);
             lableNext.Cursor = Cursors.Hand;
@@ -65,7 +54,7 @@ namespace NewConcept
             {
                 if (label.Text.Equals(labelExp1.Text))
                 {
-                    label.Image = Image.FromFile(Application.StartupPath + @"\image\bg_right.png");
+                    label.Image = Image.FromFile(Application.StartupPath + @"/image/bg_right.png");
                     Console.WriteLine("答对了");
                     trueNums = trueNums + 1;
                     tableLayoutPanel16.Controls.Add(lableNext);
@@ -73,8 +62,8 @@ namespace NewConcept
                 }
                 else
                 {
-                    label.Image = Image.FromFile(Application.StartupPath + @"\image\bg_wrong.png");
-                    labelExp1.Image = Image.FromFile(Application.StartupPath + @"\image\bg_right.png");
+                    label.Image = Image.FromFile(Application.StartupPath + @"/image/bg_wrong.png");
+                    labelExp1.Image = Image.FromFile(Application.StartupPath + @"/image/bg_right.png");
                     Console.WriteLine("答错了");
                     falseNums = falseNums + 1;
                     tableLayoutPanel16.Controls.Add(lableNext);
@@ -86,7 +75,7 @@ namespace NewConcept
             {
                 if (label.Text.Equals(labelExp1.Text))
                 {
-                    label.Image = Image.FromFile(Application.StartupPath + @"\image\bg_right.png");
+                    label.Image = Image.FromFile(Application.StartupPath + @"/image/bg_right.png");
                     Console.WriteLine("答对了");
                     trueNums = trueNums + 1;
                     lableNext.Text = "完成";
@@ -95,8 +84,8 @@ namespace NewConcept
                 }
                 else
                 {
-                    label.Image = Image.FromFile(Application.StartupPath + @"\image\bg_wrong.png");
-                    labelExp1.Image = Image.FromFile(Application.StartupPath + @"\image\bg_right.png");
+                    label.Image = Image.FromFile(Application.StartupPath + @"/image/bg_wrong.png");
+                    labelExp1.Image = Image.FromFile(Application.StartupPath + @"/image/bg_right.png");
                     Console.WriteLine("答错了");
                     falseNums = falseNums + 1;
                     lableNext.Text = "完成";
@@ -158,7 +147,7 @@ namespace NewConcept
             {
                 if (label.Name == "收藏")
                 {
-                    label43.Image = Image.FromFile(Application.StartupPath + @"\image\wsc2.png");
+                    label43.Image = Image.FromFile(Application.StartupPath + @"/image/wsc2.png");
                     label43.Name = "取消收藏";
                     string insSql = "INSERT INTO newword(word,pron,word_cn,audio,sentence,sentence_cn) VALUES (@word, @pron, @word_cn, @audio, @sentence, @sentence_cn)";
                     SQLiteParameter[] insParams = new SQLiteParameter[]
@@ -182,7 +171,7 @@ namespace NewConcept
                 else
                 {
                     label43.Name = "收藏";
-                    label43.Image = Image.FromFile(Application.StartupPath + @"\image\wsc1.png");
+                    label43.Image = Image.FromFile(Application.StartupPath + @"/image/wsc1.png");
                     string delSql = "DELETE FROM newword WHERE word=@word";
                     SQLiteParameter[] delParams = new SQLiteParameter[]
                     {
@@ -224,7 +213,7 @@ namespace NewConcept
         {
             if (login.status.Equals("success"))
             {
-                vipinfo vipInfo = new vipinfo(url2, name, vip, expiretime);
+                vipinfo vipInfo = new vipinfo(url, name, vip, expiretime);
                 Console.WriteLine("vip--" + vip);
                 vipInfo.ShowDialog();
             }
@@ -411,7 +400,7 @@ namespace NewConcept
                 pictureBox2.Size = new Size(35, 35);
                 pictureBox2.SizeMode = PictureBoxSizeMode.Zoom;
                 pictureBox2.TabStop = false;
-                pictureBox2.Image = Image.FromFile(Application.StartupPath + @"\image\del2.png");
+                pictureBox2.Image = Image.FromFile(Application.StartupPath + @"/image/del2.png");
                 pictureBox2.Click += new System.EventHandler((object sender1, EventArgs e1) =>
                 {
                     DialogResult dr = MessageBox.Show("是否确认要删除？", "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
@@ -550,7 +539,7 @@ namespace NewConcept
                 pictureBox2.Size = new Size(35, 35);
                 pictureBox2.SizeMode = PictureBoxSizeMode.Zoom;
                 pictureBox2.TabStop = false;
-                pictureBox2.Image = Image.FromFile(Application.StartupPath + @"\image\del2.png");
+                pictureBox2.Image = Image.FromFile(Application.StartupPath + @"/image/del2.png");
                 pictureBox2.Click += new System.EventHandler((object sender1, EventArgs e1) =>
                 {
                     DialogResult dr = MessageBox.Show("是否确认要删除？", "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
@@ -758,7 +747,7 @@ namespace NewConcept
                 pictureBox2.Size = new Size(35, 35);
                 pictureBox2.SizeMode = PictureBoxSizeMode.Zoom;
                 pictureBox2.TabStop = false;
-                pictureBox2.Image = Image.FromFile(Application.StartupPath + @"\image\del2.png");
+                pictureBox2.Image = Image.FromFile(Application.StartupPath + @"/image/del2.png");
                 pictureBox2.Click += new System.EventHandler((object sender1, EventArgs e1) =>
                 {
                     DialogResult dr = MessageBox.Show("是否确认要删除？", "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);

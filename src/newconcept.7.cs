@@ -176,14 +176,14 @@ namespace NewConcept
                 picture.SizeMode = PictureBoxSizeMode.Zoom;
                 picture.TabStop = false;
                 picture.Cursor = Cursors.Hand;
-                string path1 = Application.StartupPath + "\\image\\listen.png";
+                string path1 = Application.StartupPath + "/image/listen.png";
                 picture.Image = Image.FromFile(path1);
                 tableLayoutPanel.Controls.Add(picture);
 
                 //单句播放
                 picture.Click += delegate
                 {
-                    string path = Application.StartupPath + "\\image\\listen2.png";
+                    string path = Application.StartupPath + "/image/listen2.png";
                     picture.Image = Image.FromFile(path);
                     axWindowsMediaPlayer1.settings.mute = false;//取消静音
                     // The loop exits only once currentPosition passes end, so end must be
@@ -195,7 +195,7 @@ namespace NewConcept
                         if (axWindowsMediaPlayer1.Ctlcontrols.currentPosition > end)
                         {
                             axWindowsMediaPlayer1.Ctlcontrols.pause();
-                            string path3 = Application.StartupPath + "\\image\\listen.png";
+                            string path3 = Application.StartupPath + "/image/listen.png";
                             picture.Image = Image.FromFile(path3);
                             break;
                         }
@@ -211,14 +211,14 @@ namespace NewConcept
                 picRec.SizeMode = PictureBoxSizeMode.Zoom;
                 picRec.TabStop = false;
                 picRec.Cursor = Cursors.Hand;
-                string pathRec = Application.StartupPath + "\\image\\listenRec.png";
+                string pathRec = Application.StartupPath + "/image/listenRec.png";
                 picRec.Image = Image.FromFile(pathRec);
                 picRec.Name = "录音";
                 tableLayoutPanel.Controls.Add(picRec);
                 //为控件增加鼠标点击事件，触发相应的函数
                 picRec.Click += delegate
                 {
-                    string path2 = Application.StartupPath + "\\image\\listenRec2.png";
+                    string path2 = Application.StartupPath + "/image/listenRec2.png";
                     picRec.Image = Image.FromFile(path2);
                     //录音模式
                     if (picRec.Name == "录音")
@@ -255,7 +255,7 @@ namespace NewConcept
                         {
                             //停止录音模式
                             picRec.Name = "录音";
-                            string path4 = Application.StartupPath + "\\image\\listenRec.png";
+                            string path4 = Application.StartupPath + "/image/listenRec.png";
                             picRec.Image = Image.FromFile(path4);
                             Console.WriteLine("关闭录音");
                             Console.WriteLine(newsID);
@@ -290,7 +290,7 @@ namespace NewConcept
                                 picShare.SizeMode = PictureBoxSizeMode.Zoom;
                                 picShare.TabStop = false;
                                 picShare.Cursor = Cursors.Hand;
-                                string pathShare = Application.StartupPath + "\\image\\listenShare.png";
+                                string pathShare = Application.StartupPath + "/image/listenShare.png";
                                 picShare.Image = Image.FromFile(pathShare);
                                 tableLayoutPanel.Controls.Add(picShare);
                                 // Kept so that starting the next recording, on any row, can hide
@@ -300,7 +300,7 @@ namespace NewConcept
                                 //分享链接
                                 picShare.Click += delegate
                                 {
-                                    string path6 = Application.StartupPath + "\\image\\listenShare2.png";
+                                    string path6 = Application.StartupPath + "/image/listenShare2.png";
                                     picShare.Image = Image.FromFile(path6);
                                     string share_url = "http://voa.learning.example/voa/UnicomApi?" +
                                                       "platform=android&format=json&protocol=60003&" +
@@ -433,7 +433,7 @@ namespace NewConcept
                 picReplay.SizeMode = PictureBoxSizeMode.Zoom;
                 picReplay.TabStop = false;
                 picReplay.Cursor = Cursors.Hand;
-                string path5 = Application.StartupPath + "\\image\\listenReplay.png";
+                string path5 = Application.StartupPath + "/image/listenReplay.png";
                 picReplay.Image = Image.FromFile(path5);
                 tableLayoutPanel.Controls.Add(picReplay);
 
@@ -444,7 +444,7 @@ namespace NewConcept
                 {
                     //曾经的回听
                     picReplayFather = picReplay;
-                    string path6 = Application.StartupPath + "\\image\\listenReplay2.png";
+                    string path6 = Application.StartupPath + "/image/listenReplay2.png";
                     picReplay.Image = Image.FromFile(path6);
                     //当前本地文件夹的文件
                     string file = path + "\\audio\\" + newsID + "_" + paraID + "_" + idIndex + ".wav";
@@ -494,7 +494,7 @@ namespace NewConcept
                         }
                         else
                         {
-                            string path4 = Application.StartupPath + "\\image\\listenReplay.png";
+                            string path4 = Application.StartupPath + "/image/listenReplay.png";
                             picReplay.Image = Image.FromFile(path4);
                             MessageBox.Show("请先进行评测！", "提示", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                         }
@@ -742,7 +742,7 @@ namespace NewConcept
             if (e.newState == 1)
             {
 
-                    string path = Application.StartupPath + "\\image\\listenReplay.png";
+                    string path = Application.StartupPath + "/image/listenReplay.png";
                     // This stays null until a replay icon has been clicked.
                     if (picReplayFather != null)
                     {

@@ -17,7 +17,7 @@ namespace NewConcept
     {
         private void pictureBox39_Click(object sender, EventArgs e)
         {
-            this.pictureBox39.Image = Image.FromFile(Application.StartupPath + "\\image\\greenT.png");
+            this.pictureBox39.Image = Image.FromFile(Application.StartupPath + "/image/greenT.png");
 
             //服务器保留，本地清除记录
             string sql2 = "DELETE FROM word_break WHERE lesson =" + series;
@@ -166,7 +166,7 @@ namespace NewConcept
             }
 
             MessageBox.Show("学习记录同步完成");
-            this.pictureBox39.Image = Image.FromFile(Application.StartupPath + "\\image\\tongbu.png");
+            this.pictureBox39.Image = Image.FromFile(Application.StartupPath + "/image/tongbu.png");
             // Runs after the update so the shown level reflects the new passNums.
             displayLevel();
         }

@@ -1,5 +1,4 @@
 using AutoUpdaterDotNET;
-using LrcProcessor;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -49,7 +48,7 @@ namespace NewConcept
         #region 高速缓存
         string path = Application.StartupPath;
         string path_down = Application.StartupPath + "\\mp4";
-        string path_default = Application.StartupPath + "\\default.jpeg";
+        string path_default = Application.StartupPath + "/default.jpeg";
         int newconcept_len = 0;
         #endregion
 
@@ -585,7 +584,6 @@ namespace NewConcept
             Region ellipseR = new Region(grap);
             pictureBox2.Region = ellipseR;
             grap.Dispose();
-            ellipseR.Dispose();
         }
 
         #region 跳转页面

@@ -151,7 +151,7 @@ namespace NewConcept
                 label2.Font = new Font("楷体", 14f);
                 label2.BackColor = Color.Transparent;
                 label2.Size = new Size(235, 50);
-                label2.Image = Image.FromFile(Application.StartupPath + "\\image\\fanyi.png");
+                label2.Image = Image.FromFile(Application.StartupPath + "/image/fanyi.png");
                 label2.ImageAlign = ContentAlignment.MiddleRight;
                 label2.TabIndex = 0;
                 label2.TextAlign = ContentAlignment.MiddleRight;
@@ -210,7 +210,6 @@ namespace NewConcept
             this.pictureBox21.Region = region;
             this.pictureBox20.Region = region;
             gp.Dispose();
-            region.Dispose();
         }
 
         /// <summary>
@@ -636,7 +635,7 @@ namespace NewConcept
                 // The count is raised locally without reading the server reply, and label64 must
                 // already hold a whole number.
                 label64.Text = (int.Parse(label64.Text) + 1).ToString();
-                pictureBox7.Image = Image.FromFile(Application.StartupPath + "\\image\\agree.png");
+                pictureBox7.Image = Image.FromFile(Application.StartupPath + "/image/agree.png");
             }
             else
             {

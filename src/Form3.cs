@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+
+namespace NewConcept
+{
+    public partial class Form3 : Form
+    {
+        public Form3()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+
+namespace NewConcept
+{
+    public partial class warn : Form
+    {
+        public warn()
+        {
+        }
+    }
+}

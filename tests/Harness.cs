@@ -1,0 +1,158 @@
+using NewConcept;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace NewConcept.Tests
+{
+    /// <summary>
+    /// Drives the real main form: a fresh database from the template that the Makefile builds,
+    /// clicks raised through OnClick, message boxes and dialogs answered from a timer that runs
+    /// inside their modal loops.
+    /// </summary>
+    public class Harness : IDisposable
+    {
+        public static readonly string Dir = Application.StartupPath;
+        public newconcept Form;
+        public readonly List<string> Boxes = new List<string>();
+        public readonly Queue<DialogResult> Answers = new Queue<DialogResult>();
+        public readonly Dictionary<Type, Action<Form>> Dialogs = new Dictionary<Type, Action<Form>>();
+        readonly Timer watcher = new Timer { Interval = 100 };
+
+        public Harness()
+        {
+            login.status = "";
+            login.uid = "";
+            login.username = "";
+            login.vipstatus = "0";
+            File.Copy(Path.Combine(Dir, "newconcept.template.db"), Path.Combine(Dir, "newconcept.db"), true);
+            foreach (string d in new[] { "audio", "save" })
+            {
+                string p = Path.Combine(Dir, d);
+                if (Directory.Exists(p)) Directory.Delete(p, true);
+                Directory.CreateDirectory(p);
+            }
+            watcher.Tick += Watch;
+            watcher.Start();
+        }
+
+        void Watch(object sender, EventArgs e)
+        {
+            foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+            {
+                if (!f.Visible) continue;
+                FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                if (text != null)
+                {
+                    Boxes.Add((string)text.GetValue(f));
+                    f.DialogResult = Answers.Count > 0 ? Answers.Dequeue() : DialogResult.OK;
+                }
+                else if (Dialogs.ContainsKey(f.GetType()))
+                {
+                    Action<Form> answer = Dialogs[f.GetType()];
+                    Dialogs.Remove(f.GetType());
+                    f.BeginInvoke(answer, f);
+                }
+            }
+        }
+
+        public newconcept Open()
+        {
+            Form = new newconcept();
+            Form.Show();
+            Pump(300);
+            return Form;
+        }
+
+        public static void Pump(int ms)
+        {
+            DateTime until = DateTime.Now.AddMilliseconds(ms);
+            while (DateTime.Now < until)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>Pumps until the condition holds, at most ms.</summary>
+        public static bool Until(Func<bool> condition, int ms = 10000)
+        {
+            DateTime until = DateTime.Now.AddMilliseconds(ms);
+            while (!condition())
+            {
+                if (DateTime.Now > until) return false;
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            return true;
+        }
+
+        public static T Get<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static).GetValue(owner);
+        }
+
+        public T Get<T>(string name)
+        {
+            return Get<T>(Form, name);
+        }
+
+        public static void Click(Control c)
+        {
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
+            Application.DoEvents();
+        }
+
+        public void Click(string name)
+        {
+            Click(Get<Control>(name));
+        }
+
+        /// <summary>Answers the next login dialog with this account.</summary>
+        public void LogIn(string user, string password)
+        {
+            Dialogs[typeof(login)] = f =>
+            {
+                Get<TextBox>(f, "textBox1").Text = user;
+                Get<TextBox>(f, "textBox2").Text = password;
+                Click(Get<Control>(f, "button1"));
+            };
+            Click("button9");
+        }
+
+        /// <summary>A request to the stand-in services (through http_proxy).</summary>
+        public static string Web(string url)
+        {
+            using (WebClient client = new WebClient { Encoding = Encoding.UTF8 })
+            {
+                return client.DownloadString(url);
+            }
+        }
+
+        public static object Db(string sql)
+        {
+            return sqlitehelper.GetDataTable(sqlitehelper.connStr, System.Data.CommandType.Text, sql).Rows.Cast<System.Data.DataRow>().Select(r => r[0]).FirstOrDefault();
+        }
+
+        public void Dispose()
+        {
+            watcher.Stop();
+            if (Form != null && !Form.IsDisposed)
+            {
+                Form.Dispose();
+            }
+            foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+            {
+                f.Dispose();
+            }
+        }
+    }
+}

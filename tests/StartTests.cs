@@ -1,0 +1,157 @@
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace NewConcept.Tests
+{
+    /// <summary>J1 start, J2 login, J3 member info, J4 books, J5 paging, J23 window.</summary>
+    public class StartTests : Harness
+    {
+        string[] Lessons()
+        {
+            return Get<TableLayoutPanel>("tableLayoutPanel1").Controls.OfType<Label>().Select(l => l.Text).ToArray();
+        }
+
+        [Fact]
+        public void J1_StartListsFirstLessonsAndLogsInAgain()
+        {
+            Open();
+            TableLayoutPanel list = Get<TableLayoutPanel>("tableLayoutPanel1");
+            Assert.Equal(5, Lessons().Length);
+            Assert.All(list.Controls.OfType<PictureBox>(), p => Assert.NotNull(p.Image));
+            Assert.Contains((string)Db("SELECT title FROM voa WHERE voaId=205001"), Lessons()[0]);
+            Assert.Equal("1/3", Get<Label>("label4").Text);
+            Assert.Equal("登录", Get<Button>("button9").Text);
+            Form.Dispose();
+
+            Db("INSERT INTO userLogin VALUES ('xiaoming', '123456')");
+            Open();
+            Assert.Equal("xiaoming", Get<Label>("label20").Text);
+            Assert.True(Get<Label>("label20").Visible);
+            Assert.Equal("退出登录", Get<Button>("button9").Text);
+            Assert.Equal("success", login.status);
+        }
+
+        [Fact]
+        public void J2_LoginAndLogout()
+        {
+            Open();
+            Dialogs[typeof(login)] = f =>
+            {
+                Get<TextBox>(f, "textBox1").Text = "xiaoming";
+                Get<TextBox>(f, "textBox2").Text = "wrong";
+                Click(Get<Control>(f, "button1"));
+                Click(Get<Control>(f, "button2"));
+            };
+            Click("button9");
+            Assert.Single(Boxes);
+            Assert.Equal("登录", Get<Button>("button9").Text);
+            Assert.Null(Db("SELECT loginName FROM userLogin"));
+
+            LogIn("xiaoming", "123456");
+            Assert.Equal("退出登录", Get<Button>("button9").Text);
+            Assert.Equal("xiaoming", Get<Label>("label20").Text);
+            Assert.Equal("xiaoming", Db("SELECT loginName FROM userLogin"));
+
+            Click("button9");
+            Assert.Equal("登录", Get<Button>("button9").Text);
+            Assert.Equal("failed", login.status);
+            Assert.Null(Db("SELECT loginName FROM userLogin"));
+            Assert.Equal(80, Get<PictureBox>("pictureBox2").Image.Width);
+        }
+
+        [Fact]
+        public void J2_EmptyFieldsSendNothing()
+        {
+            Open();
+            Dialogs[typeof(login)] = f =>
+            {
+                Click(Get<Control>(f, "button1"));
+                Click(Get<Control>(f, "button2"));
+            };
+            Click("button9");
+            Assert.Equal(new[] { "用户名和密码不能为空！" }, Boxes);
+            Assert.Equal("", login.status);
+        }
+
+        [Fact]
+        public void J3_MemberInfo()
+        {
+            Open();
+            Click("label46");
+            Assert.Equal(new[] { "还没登录，请先登录" }, Boxes);
+
+            LogIn("xiaoming", "123456");
+            string shown = null;
+            Dialogs[typeof(vipinfo)] = f =>
+            {
+                shown = string.Join("|", f.Controls.OfType<Label>().Select(l => l.Text));
+                f.Close();
+            };
+            Click("label46");
+            Assert.Contains("xiaoming", shown);
+            Assert.Contains("普通用户", shown);
+        }
+
+        [Fact]
+        public void J4_ChooseBook()
+        {
+            Open();
+            Click("button7");
+            Assert.True(Get<Panel>("panel11").Visible);
+            Click("label90");
+            Assert.True(Get<Panel>("panel22").Visible);
+            Assert.False(Get<Panel>("panel21").Visible);
+            Click("label70");
+            Assert.True(Get<Panel>("panel23").Visible);
+            Click("label96");
+            Assert.True(Get<Panel>("panel21").Visible);
+
+            Click("pictureBox9");
+            Assert.False(Get<Panel>("panel8").Visible);
+            Assert.Equal("1年级下（新起点）", Get<Label>("label91").Text);
+            Assert.Contains((string)Db("SELECT title FROM voa WHERE voaId=206001"), Lessons()[0]);
+
+            Click("label94");
+            Assert.Equal("7年级上（人教版）", Get<Label>("label91").Text);
+            Assert.Contains((string)Db("SELECT title FROM voa WHERE voaId=217001"), Lessons()[0]);
+
+            Click("button2");
+            Assert.Equal(new[] { "还没登录，请先登录" }, Boxes);
+            LogIn("xiaoming", "123456");
+            Click("button2");
+            Assert.True(Get<Panel>("panel11").Visible);
+        }
+
+        [Fact]
+        public void J5_PageLessons()
+        {
+            Open();
+            Click("label3");
+            Assert.Equal(new[] { "已经是第一页了" }, Boxes);
+            Click("label6");
+            Assert.Equal("2/3", Get<Label>("label4").Text);
+            Assert.Contains((string)Db("SELECT title FROM voa WHERE voaId=205006"), Lessons()[0]);
+            Click("label6");
+            Assert.Equal("3/3", Get<Label>("label4").Text);
+            Assert.Equal(2, Lessons().Length);
+            Click("label6");
+            Assert.Equal("已经是最后一页了", Boxes.Last());
+            Click("label3");
+            Assert.Equal("2/3", Get<Label>("label4").Text);
+        }
+
+        [Fact]
+        public void J23_MinimiseAndKeys()
+        {
+            Open();
+            MethodInfo keys = typeof(newconcept).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance);
+            Message msg = new Message();
+            Assert.True((bool)keys.Invoke(Form, new object[] { msg, Keys.Shift | Keys.F1 }));
+            Assert.Equal(new[] { "还没登录，请先登录" }, Boxes);
+            Click("label92");
+            Assert.Equal(FormWindowState.Minimized, Form.WindowState);
+        }
+    }
+}
