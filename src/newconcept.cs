@@ -879,6 +879,7 @@ namespace NewConcept
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
             StreamReader sReader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("utf-8"));
             string s = sReader.ReadToEnd();
+            response.Close();
             return s.ToString();
         }
 

@@ -6,6 +6,6 @@ CREATE TABLE voa_word(word, def);
 CREATE TABLE newword(word, pron, word_cn, audio, sentence, sentence_cn);
 CREATE TABLE userLogin(loginName, password);
 CREATE TABLE levelsNumber(uid, bookID, passNums);
-CREATE TABLE word_break(testId, score, userAnswer, testMode, lessonId, testTime, lesson);
+CREATE TABLE word_break(testId INTEGER, score INTEGER, userAnswer, testMode, lessonId INTEGER, testTime, lesson INTEGER);
 CREATE TABLE draft_box(id INTEGER PRIMARY KEY AUTOINCREMENT, voa_id, file, num, start, time);
 CREATE TABLE agree(agree);

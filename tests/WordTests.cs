@@ -1,0 +1,218 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace NewConcept.Tests
+{
+    /// <summary>J14 word units, J15 a unit's words, J16 word cards, J17 challenge, J18 sync, J19 new words.</summary>
+    public class WordTests : Harness
+    {
+        Label Unit(int n)
+        {
+            return Get<TableLayoutPanel>("tableLayoutPanel13").Controls.OfType<Label>().Single(l => l.Text == "Unit" + n);
+        }
+
+        /// <summary>Logs in, opens book 205 in word mode and, when unit > 0, that unit's word list.</summary>
+        void Words(int unit, string user = "xiaoming", string password = "123456")
+        {
+            Open();
+            LogIn(user, password);
+            Click("button3");
+            Click("pictureBox8");
+            if (unit > 0) Click(Unit(unit));
+        }
+
+        string[] Texts(string panel)
+        {
+            return Get<TableLayoutPanel>(panel).Controls.OfType<Label>().Select(l => l.Text).ToArray();
+        }
+
+        /// <summary>Answers every question of the open unit, the first `wrong` of them wrongly.</summary>
+        void Challenge(int wrong)
+        {
+            Click("label29");
+            TableLayoutPanel quiz = Get<TableLayoutPanel>("tableLayoutPanel16");
+            for (int q = 0; q < 12; q++)
+            {
+                Label[] rows = quiz.Controls.OfType<Label>().ToArray();
+                Assert.Equal(5, rows.Length);
+                Assert.Equal((string)Db("SELECT word FROM talk_show_words WHERE book_id=205 AND unit_id=1 LIMIT " + q + ",1"), rows[0].Text);
+                Label right = Get<Label>("labelExp1");
+                Assert.Contains(right, rows);
+                Click(q < wrong ? rows.Skip(1).First(l => l.Text != right.Text) : right);
+                Assert.Equal(q + 1 + "/12", Get<Label>("label40").Text);
+                Click(quiz.Controls.OfType<Label>().Last());
+            }
+        }
+
+        [Fact]
+        public void J14_Units()
+        {
+            Words(0);
+            Assert.Equal("1年级上（新起点）共22个单词", Get<Label>("label28").Text);
+            Assert.Equal(3, Get<TableLayoutPanel>("tableLayoutPanel13").Controls.Count);
+            Click(Unit(2));
+            Assert.Equal(new[] { "体验结束，请充值VIP" }, Boxes);
+
+            Click("button9");
+            Db("UPDATE levelsNumber SET passNums=2 WHERE uid=928 AND bookID=205");
+            try
+            {
+                Web("http://api.quabetix.cn/stub/vip?uid=928&vip=1");
+                LogIn("xiaoming", "123456");
+                Click("pictureBox8");
+            }
+            finally
+            {
+                Web("http://api.quabetix.cn/stub/vip?uid=928&vip=0");
+            }
+            Assert.Equal(2, Get<int>("jooPassNums"));
+            Click(Unit(3));
+            Assert.Single(Boxes);
+            Assert.Equal("Unit3单词", Get<Label>("label30").Text.Trim());
+            Assert.Equal(5, Texts("tableLayoutPanel14").Length / 3);
+        }
+
+        [Fact]
+        public void J15_UnitWords()
+        {
+            Db("INSERT INTO word_break VALUES (3, 0, 'x', 'W', 1, '2024-03-01', 205), (4, 1, 'y', 'W', 1, '2024-03-01', 205)");
+            Words(1);
+            Assert.True(Get<Panel>("panel7").Visible);
+            Label[] rows = Get<TableLayoutPanel>("tableLayoutPanel14").Controls.OfType<Label>().ToArray();
+            Assert.Equal(30, rows.Length);
+            Assert.Equal("1.hello", rows[0].Text);
+            Assert.Equal("[həˈləʊ]", rows[1].Text);
+            Assert.Equal(new[] { "3.eye" }, rows.Where(l => l.ForeColor == System.Drawing.Color.Red).Select(l => l.Text));
+
+            Click(rows[2]);
+            Assert.Equal("int. 你好", rows[2].Text);
+
+            Click("label71");
+            Assert.Equal(new[] { "没有数据了!" }, Boxes);
+            Click("label73");
+            Assert.Equal(new[] { "11.one", "12.two" }, Texts("tableLayoutPanel14").Where(t => t.Contains('.')).Take(2));
+            Click("label73");
+            Assert.Equal(2, Boxes.Count);
+            Assert.False(Get<Label>("label73").Visible);
+            Click("label71");
+            Assert.Equal("1.hello", Texts("tableLayoutPanel14")[0]);
+            Click("label31");
+            Assert.False(Get<Panel>("panel7").Visible);
+        }
+
+        [Fact]
+        public void J16_Cards()
+        {
+            Words(1);
+            Click("label27");
+            Assert.True(Get<Panel>("panel9").Visible);
+            Assert.Equal("1/12", Get<Label>("label36").Text);
+            Assert.Equal("hello", Get<Label>("label74").Text);
+            Click("label35");
+            Assert.Equal("2/12", Get<Label>("label36").Text);
+            Assert.Equal("face", Get<Label>("label74").Text);
+            Assert.Equal("洗洗你的脸。", Get<Label>("label80").Text);
+            Click("label34");
+            Click("label34");
+            Assert.Equal(new[] { "没有数据了!" }, Boxes);
+            Assert.Equal("1/12", Get<Label>("label36").Text);
+
+            var player = Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer2");
+            Click("label75");
+            string dictionary = Web("http://word.dictionary-service.example/words/apiWord.jsp?q=hello");
+            Assert.Contains("<audio>" + player.URL + "</audio>", dictionary);
+            Click("label81");
+            Assert.Equal(Db("SELECT Sentence_audio FROM talk_show_words WHERE word='hello'"), player.URL);
+
+            Click("label43");
+            Assert.Equal(1L, Db("SELECT COUNT(1) FROM newword WHERE word='hello' AND pron='h%C9%99%CB%88l%C9%99%CA%8A'"));
+            Click("label43");
+            Assert.Equal(0L, Db("SELECT COUNT(1) FROM newword"));
+
+            for (int i = 0; i < 10; i++) Click("label35");
+            Assert.Equal("11/12", Get<Label>("label36").Text);
+            Click("label44_0");
+            Assert.True(Until(() => Get<Label>("label36").Text == "12/12", 5000));
+            Assert.True(Until(() => Boxes.Count == 2, 5000));
+            Assert.Equal("没有数据了!", Boxes[1]);
+            Pump(3500);
+            Assert.Equal(2, Boxes.Count);
+            Assert.Equal("two", Get<Label>("label74").Text);
+            Click("label32");
+            Assert.False(Get<Panel>("panel9").Visible);
+        }
+
+        [Fact]
+        public void J17_Challenge()
+        {
+            Words(1);
+            Challenge(3);
+            Assert.Equal(new[] { "闯关失败共做：12题，做对9题，正确比例：75.00%" }, Boxes);
+            JObject held = JObject.Parse(Web("http://daxue.quabetix.cn/ecollege/getExamDetailNew.jsp?uid=928&lesson=205"));
+            Assert.Equal(9, (int)held["totalRight"]);
+            Assert.Equal(new[] { "1", "2", "3" }, held["dataWrong"].Select(e => (string)e["TestId"]));
+
+            Click("label29");
+            Answers.Enqueue(DialogResult.Cancel);
+            Click("label41");
+            Assert.Equal("尚未闯关成功，即将退出？", Boxes[1]);
+            Assert.True(Get<Panel>("panel10").Visible);
+            Click("label41");
+            Assert.Equal(3, Boxes.Count);
+            Assert.False(Get<Panel>("panel10").Visible);
+        }
+
+        [Fact]
+        public void J18_Sync()
+        {
+            Words(1, "xiaohong", "654321");
+            Challenge(0);
+            Assert.Equal(new[] { "恭喜您成功闯过1关，共学习单词12个" }, Boxes);
+            Db("INSERT INTO word_break VALUES (1, 0, 'x', 'W', 2, '2024-03-01', 205)");
+            Db("UPDATE levelsNumber SET passNums=3 WHERE bookID=205");
+
+            Click("pictureBox39");
+            Assert.Equal("学习记录同步完成", Boxes.Last());
+            Assert.Equal(12L, Db("SELECT COUNT(1) FROM word_break WHERE lesson=205 AND lessonId=1 AND score=1"));
+            Assert.Equal(12L, Db("SELECT COUNT(1) FROM word_break"));
+            Assert.Equal(1L, Db("SELECT passNums FROM levelsNumber WHERE bookID=205"));
+            Assert.Equal(3, Get<TableLayoutPanel>("tableLayoutPanel13").Controls.Count);
+        }
+
+        [Fact]
+        public void J19_NewWords()
+        {
+            Db("INSERT INTO newword SELECT word, pron, def, '', Sentence, Sentence_cn FROM talk_show_words WHERE book_id=205 AND unit_id=1");
+            Open();
+            Click("button7");
+            Click("label47");
+            Assert.True(Get<Panel>("panel15").Visible);
+            Label[] rows = Get<TableLayoutPanel>("tableLayoutPanel5").Controls.OfType<Label>().ToArray();
+            Assert.Equal(30, rows.Length);
+            Assert.Equal(new[] { "1.hello", "[həˈləʊ]" }, rows.Take(2).Select(l => l.Text));
+            Click(rows[2]);
+            Assert.Equal("int. 你好", rows[2].Text);
+
+            Click("label102");
+            Assert.Equal(new[] { "11.one", "12.two" }, Texts("tableLayoutPanel5").Where(t => t.Contains('.')));
+            Click("label102");
+            Assert.False(Get<Label>("label102").Visible);
+            Click("label101");
+            Click("label101");
+            Assert.False(Get<Label>("label101").Visible);
+
+            Answers.Enqueue(DialogResult.Cancel);
+            Click(Get<TableLayoutPanel>("tableLayoutPanel5").Controls.OfType<Label>().First());
+            Assert.Equal(12L, Db("SELECT COUNT(1) FROM newword"));
+            Click(Get<TableLayoutPanel>("tableLayoutPanel5").Controls.OfType<Label>().First());
+            Assert.Equal(new[] { "是否确认要删除？", "是否确认要删除？" }, Boxes);
+            Assert.Equal(0L, Db("SELECT COUNT(1) FROM newword WHERE word='hello'"));
+            Assert.Equal("1.face", Texts("tableLayoutPanel5")[0]);
+            Click("label99");
+            Assert.False(Get<Panel>("panel15").Visible);
+        }
+    }
+}
