@@ -26,7 +26,7 @@ define WITH_SERVICES
 	python3 stubs/server.py $$port --ca-dir $(CA) & server=$$!; xvfb=; \
 	trap 'kill $$server $$xvfb 2>/dev/null || true' EXIT; \
 	for i in $$(seq 100); do (exec 3<>/dev/tcp/127.0.0.1/$$port) 2>/dev/null && break; sleep 0.1; done; \
-	cert-sync --quiet --user $(CA)/ca.pem; \
+	export XDG_CONFIG_HOME=$(CURDIR)/build/config; cert-sync --quiet --user $(CA)/ca.pem; \
 	if [ -n "$(1)" ] || [ -z "$$DISPLAY" ]; then \
 	  n=$$(for d in $$(seq 90 140); do [ -e /tmp/.X11-unix/X$$d ] || [ -e /tmp/.X$$d-lock ] || { echo $$d; break; }; done); \
 	  Xvfb :$$n -screen 0 1400x900x24 -nolisten tcp & xvfb=$$!; export DISPLAY=:$$n; sleep 1; \
@@ -37,7 +37,7 @@ define WITH_SERVICES
 endef
 
 test: build
-	$(call WITH_SERVICES,own,cd $(TESTS) && mono xunit.console.exe NewConcept.Tests.dll -parallel none $(TESTARGS))
+	$(call WITH_SERVICES,own,cd $(TESTS) && mono xunit.console.exe NewConcept.Tests.dll -parallel none -noshadow $(TESTARGS))
 
 run: build
 	$(call WITH_SERVICES,,cd $(APP) && mono NewConcept.exe)

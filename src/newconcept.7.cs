@@ -588,7 +588,7 @@ namespace NewConcept
                 {
                     //输出整句评分
 
-                    JObject jo=null;
+                    JObject jo = Speech_Evaluation3(audio, label139.Text);
                     label141.Text = "当前评测成绩为：" + (double.Parse(jo["data"]["total_score"].ToString().Substring(0, jo["data"]["total_score"].ToString().IndexOf('.') + 2)) * 20).ToString() + "分";
                     label141.Show();
 

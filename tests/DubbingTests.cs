@@ -1,0 +1,143 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace NewConcept.Tests
+{
+    /// <summary>J8 dubbing, J9 publish and save a dub, J13 sentence training.</summary>
+    public class DubbingTests : Harness, IDisposable
+    {
+        void IDisposable.Dispose()
+        {
+            Environment.SetEnvironmentVariable("STUB_MIC", null);
+            Dispose();
+        }
+
+        /// <summary>Writes a WAV (8000 Hz mono 16-bit) of a 300 Hz tone for the stand-in microphone.</summary>
+        static void Mic(int amplitude, double seconds = 2)
+        {
+            string file = Path.Combine(Dir, "mic.wav");
+            int n = (int)(8000 * seconds);
+            using (BinaryWriter w = new BinaryWriter(File.Create(file)))
+            {
+                w.Write("RIFF".ToCharArray()); w.Write(36 + 2 * n); w.Write("WAVEfmt ".ToCharArray());
+                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000);
+                w.Write((short)2); w.Write((short)16); w.Write("data".ToCharArray()); w.Write(2 * n);
+                for (int i = 0; i < n; i++) w.Write((short)(amplitude * Math.Sin(2 * Math.PI * 300 * i / 8000)));
+            }
+            Environment.SetEnvironmentVariable("STUB_MIC", amplitude == 0 ? null : file);
+        }
+
+        /// <summary>Logs in and opens lesson 205001 (first row of the list).</summary>
+        void OpenLesson()
+        {
+            Open();
+            LogIn("xiaoming", "123456");
+            Click(Get<TableLayoutPanel>("tableLayoutPanel1").Controls.OfType<Label>().First());
+            Assert.True(Until(() => Db("SELECT count(*) FROM voaText WHERE voaId=205001").ToString() == "3"));
+        }
+
+        /// <summary>Records the current sentence (label13 once the sentences are loaded) and waits for its score.</summary>
+        string Dub()
+        {
+            Label countdown = Get<Label>("label16");
+            countdown.Text = "";
+            Click("label13");
+            Assert.True(Until(() => countdown.Text.EndsWith("分"), 20000));
+            return countdown.Text;
+        }
+
+        [Fact]
+        public void J8_DubScoresRecordingAndPreviews()
+        {
+            Open();
+            Click("label13");
+            Assert.Equal(new[] { "还没登录，请先登录" }, Boxes);
+            Form.Dispose();
+
+            OpenLesson();
+            Click("label13");
+            Assert.Equal("Hello, I am Tom.", Get<Label>("label8").Text);
+            Mic(0);
+            Assert.Equal("0分", Dub());
+            Assert.True(File.Exists(Path.Combine(Dir, "audio", "205001_1_1.wav")));
+            Mic(3000);
+            Assert.Equal("70分", Dub());
+
+            Click("label17");
+            Assert.EndsWith("205001_1_1.wav", Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer2").URL);
+            Click("label18");
+            Assert.Equal("准确度：70%", Get<Label>("label21").Text);
+            Assert.Equal("完整度：33%", Get<Label>("label22").Text);
+            Assert.Equal("流畅度：86%", Get<Label>("label23").Text);
+            Click("label11");
+            Assert.Equal("前边没有数据了!", Boxes.Last());
+        }
+
+        [Fact]
+        public void J9_PublishAndSaveDub()
+        {
+            OpenLesson();
+            Click("label13");
+            Mic(3000);
+            Dub();
+            Click("label18");
+            Click("label24");
+            Assert.Equal("配音发布成功！", Boxes.Last());
+            string dubs = Web("http://voa.lessons.example/voa/UnicomApi?voaid=205001&protocol=60001&pageNumber=1&pageCounts=50");
+            Assert.Matches("\"UserName\": \"xiaoming\", \"Userid\": \"928\", \"score\": \"70\"", dubs);
+
+            Click("label25");
+            Assert.Equal("保存成功！", Boxes.Last());
+            string file = (string)Db("SELECT file FROM draft_box WHERE voa_id=205001 AND num=1");
+            Assert.True(File.Exists(Path.Combine(Dir, "save", file, "205001_1_1.wav")));
+        }
+
+        [Fact]
+        public void J13_SentenceTraining()
+        {
+            OpenLesson();
+            Click("label132");
+            Control[] rows = Get<TableLayoutPanel>("tableLayoutPanel9").Controls.Cast<Control>().ToArray();
+            Assert.Equal(9, rows.Length);
+            Assert.Equal("   3.  Nice to meet you.", rows[6].Controls[0].Text);
+
+            Control[] buttons = rows[8].Controls.Cast<Control>().ToArray();
+            Click(buttons[4]);
+            Click("label134");
+            Assert.Equal(new[] { "请先进行评测！", "请先进行评测！" }, Boxes);
+
+            Mic(3000);
+            buttons = rows[2].Controls.Cast<Control>().ToArray();
+            Click(buttons[3]);
+            Click(buttons[3]);
+            Label[] words = rows[0].Controls.OfType<Label>().Skip(1).ToArray();
+            Assert.Equal(new[] { "Hello", "I", "am", "Tom" }, words.Select(w => w.Text));
+            Assert.All(words, w => Assert.Equal(System.Drawing.Color.Green, w.ForeColor));
+            Assert.Equal("70分", rows[2].Controls[6].Text);
+            Click(rows[2].Controls[5]);
+            Assert.Equal("已经成功发布到排行榜", Boxes.Last());
+            Click(buttons[4]);
+            Assert.StartsWith("http://userspeech.learning.example/voa/speech/928/", Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer2").URL);
+
+            Click("label137");
+            Assert.Equal("前边没有数据了!", Boxes.Last());
+            Click("label138");
+            Click("label138");
+            Assert.Equal("3/3", Get<Label>("label133").Text);
+            Click("label138");
+            Assert.Equal("后边没有数据了!", Boxes.Last());
+            Mic(0);
+            Click("label135");
+            Click("label135");
+            Assert.Equal("当前评测成绩为：0分", Get<Label>("label141").Text);
+            Assert.All(Get<TableLayoutPanel>("tableLayoutPanel8").Controls.OfType<Label>(), w => Assert.Equal(System.Drawing.Color.Red, w.ForeColor));
+            Assert.Equal(4, Get<TableLayoutPanel>("tableLayoutPanel8").Controls.Count);
+            Click("label134");
+            Assert.EndsWith("205001_3_1.wav", Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer2").URL);
+            Assert.Equal(5, Boxes.Count);
+        }
+    }
+}
