@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
@@ -131,6 +132,39 @@ namespace NewConcept.Tests
             Assert.Equal(1L, Db("SELECT COUNT(1) FROM newword WHERE word='hello' AND pron='h%C9%99%CB%88l%C9%99%CA%8A'"));
             Click("label43");
             Assert.Equal(0L, Db("SELECT COUNT(1) FROM newword"));
+
+            // the microphone hears a steady tone (amplitude 3000): every word scores 3.5
+            string mic = Path.Combine(Dir, "audio", "mic.wav");
+            byte[] data = new byte[16000];
+            for (int i = 0; i < 8000; i++)
+            {
+                short v = (short)(3000 * Math.Sin(2 * Math.PI * 200 * i / 8000));
+                data[2 * i] = (byte)v;
+                data[2 * i + 1] = (byte)(v >> 8);
+            }
+            using (var w = new BinaryWriter(File.Create(mic)))
+            {
+                w.Write("RIFF".ToCharArray()); w.Write(36 + data.Length); w.Write("WAVEfmt ".ToCharArray());
+                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
+                w.Write("data".ToCharArray()); w.Write(data.Length); w.Write(data);
+            }
+            Environment.SetEnvironmentVariable("STUB_MIC", mic);
+            try
+            {
+                Click("label82");
+                Assert.Equal("评测", Get<Label>("label82").Text);
+                Click("label82");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("STUB_MIC", null);
+            }
+            Assert.Equal("当前评测成绩为：70分", Get<Label>("label42").Text);
+            Label[] words = Get<TableLayoutPanel>("tableLayoutPanel15").Controls.OfType<Label>().ToArray();
+            Assert.Equal(new[] { "Hello", "Miss", "Li" }, words.Select(l => l.Text));
+            Assert.All(words, l => Assert.Equal(System.Drawing.Color.Green, l.ForeColor));
+            Click("label83");
+            Assert.EndsWith("1.wav", player.URL);
 
             for (int i = 0; i < 10; i++) Click("label35");
             Assert.Equal("11/12", Get<Label>("label36").Text);
