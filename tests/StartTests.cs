@@ -151,7 +151,7 @@ namespace NewConcept.Tests
             Assert.True((bool)keys.Invoke(Form, new object[] { msg, Keys.Shift | Keys.F1 }));
             Assert.Equal(new[] { "还没登录，请先登录" }, Boxes);
             Click("label92");
-            Assert.Equal(FormWindowState.Minimized, Form.WindowState);
+            Assert.True(Until(() => Form.WindowState == FormWindowState.Minimized, 3000));
         }
     }
 }
