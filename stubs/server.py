@@ -592,6 +592,10 @@ class Server(ThreadingHTTPServer):
     daemon_threads = True
     allow_reuse_address = True
 
+    def handle_error(self, request, client_address):
+        if not isinstance(sys.exc_info()[1], ConnectionError):   # a client that hung up is no error
+            super().handle_error(request, client_address)
+
 
 QUIET = False
 
