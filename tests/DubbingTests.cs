@@ -15,21 +15,6 @@ namespace NewConcept.Tests
             Dispose();
         }
 
-        /// <summary>Writes a WAV (8000 Hz mono 16-bit) of a 300 Hz tone for the stand-in microphone.</summary>
-        static void Mic(int amplitude, double seconds = 2)
-        {
-            string file = Path.Combine(Dir, "mic.wav");
-            int n = (int)(8000 * seconds);
-            using (BinaryWriter w = new BinaryWriter(File.Create(file)))
-            {
-                w.Write("RIFF".ToCharArray()); w.Write(36 + 2 * n); w.Write("WAVEfmt ".ToCharArray());
-                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000);
-                w.Write((short)2); w.Write((short)16); w.Write("data".ToCharArray()); w.Write(2 * n);
-                for (int i = 0; i < n; i++) w.Write((short)(amplitude * Math.Sin(2 * Math.PI * 300 * i / 8000)));
-            }
-            Environment.SetEnvironmentVariable("STUB_MIC", amplitude == 0 ? null : file);
-        }
-
         /// <summary>Logs in and opens lesson 205001 (first row of the list).</summary>
         void OpenLesson()
         {

@@ -137,6 +137,31 @@ namespace NewConcept.Tests
             }
         }
 
+        /// <summary>Writes a WAV (8000 Hz mono 16-bit) of a 300 Hz tone, and makes it what the stand-in microphone hears (amplitude 0: silence).</summary>
+        public static string Mic(int amplitude, double seconds = 2)
+        {
+            string file = Path.Combine(Dir, "mic.wav");
+            int n = (int)(8000 * seconds);
+            using (BinaryWriter w = new BinaryWriter(File.Create(file)))
+            {
+                w.Write("RIFF".ToCharArray()); w.Write(36 + 2 * n); w.Write("WAVEfmt ".ToCharArray());
+                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000);
+                w.Write((short)2); w.Write((short)16); w.Write("data".ToCharArray()); w.Write(2 * n);
+                for (int i = 0; i < n; i++) w.Write((short)(amplitude * Math.Sin(2 * Math.PI * 300 * i / 8000)));
+            }
+            Environment.SetEnvironmentVariable("STUB_MIC", amplitude == 0 ? null : file);
+            return file;
+        }
+
+        /// <summary>A dub published as label24_Click sends it (POST to UnicomApi2).</summary>
+        public static void Publish(string uid, string user, string voaid, int score)
+        {
+            string body = "{\"appName\":\"voa\",\"flag\":1,\"format\":\"json\",\"sound\":\"/205/" + voaid + ".mp3\",\"platform\":\"android\",\"voaid\":\"" + voaid
+                + "\",\"paraId\":0,\"idIndex\":0,\"score\":" + score + ",\"topic\":\"voa\",\"username\":\"" + user + "\",\"shuoshuotype\":3,"
+                + "\"wavList\":[{\"duration\":2.4,\"index\":1,\"beginTime\":0.5,\"endTime\":3.2,\"URL\":\"speech/" + uid + "/r1.wav\"}]}";
+            Assert.Contains("OK", newconcept.HttpPostJson("http://voa.langlab.example/voa/UnicomApi2?protocol=60002&content=3&userid=" + uid, body));
+        }
+
         public static object Db(string sql)
         {
             return sqlitehelper.GetDataTable(sqlitehelper.connStr, System.Data.CommandType.Text, sql).Rows.Cast<System.Data.DataRow>().Select(r => r[0]).FirstOrDefault();

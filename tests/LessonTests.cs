@@ -29,18 +29,6 @@ namespace NewConcept.Tests
             return Get<AxWindowsMediaPlayer>("axWindowsMediaPlayer1").URL;
         }
 
-        /// <summary>A dub published as the program does, through the stand-in's /voa/UnicomApi2.</summary>
-        static void Publish(string uid, string voaid, int score)
-        {
-            using (WebClient c = new WebClient { Encoding = Encoding.UTF8 })
-            {
-                c.Headers[HttpRequestHeader.ContentType] = "application/json";
-                string body = "{\"voaid\":\"" + voaid + "\",\"score\":" + score + ",\"shuoshuotype\":3,"
-                    + "\"wavList\":[{\"duration\":2.4,\"index\":1,\"beginTime\":0.5,\"endTime\":2.9,\"URL\":\"speech/" + uid + ".wav\"}]}";
-                Assert.Contains("\"OK\"", c.UploadString("http://voa.langlab.example/voa/UnicomApi2?protocol=60002&content=3&userid=" + uid, body));
-            }
-        }
-
         [Fact]
         public void J6_OpenLessonOnceAndVipRow()
         {
@@ -90,8 +78,8 @@ namespace NewConcept.Tests
             Open();
             Click("label6");
             Click(Rows("tableLayoutPanel1")[0]);
-            Publish("1046", "205006", 70);
-            Publish("1101", "205006", 85);
+            Publish("1046", "xiaohong", "205006", 70);
+            Publish("1101", "xiaogang", "205006", 85);
             Click("label9");
             Assert.True(Get<Panel>("panel4").Visible);
             Assert.Equal(new[] { "xiaogang", "xiaohong" }, Texts("tableLayoutPanel18", "labelName"));

@@ -9,26 +9,6 @@ namespace NewConcept.Tests
     /// <summary>J20 ranking, J21 my dubbing, J22 study group and its chat.</summary>
     public class PersonalTests : Harness
     {
-        /// <summary>A dub published as label24_Click sends it (POST to UnicomApi2).</summary>
-        static void Publish(string uid, string user, string voaid, int score)
-        {
-            string body = "{\"appName\":\"voa\",\"flag\":1,\"format\":\"json\",\"sound\":\"/205/" + voaid + ".mp3\",\"platform\":\"android\",\"voaid\":\"" + voaid
-                + "\",\"paraId\":0,\"idIndex\":0,\"score\":" + score + ",\"topic\":\"voa\",\"username\":\"" + user + "\",\"shuoshuotype\":3,"
-                + "\"wavList\":[{\"duration\":2.4,\"index\":1,\"beginTime\":0.5,\"endTime\":3.2,\"URL\":\"speech/" + uid + "/r1.wav\"}]}";
-            Assert.Contains("OK", newconcept.HttpPostJson("http://voa.langlab.example/voa/UnicomApi2?protocol=60002&content=3&userid=" + uid, body));
-        }
-
-        /// <summary>One second of silence, 8000 Hz mono 16-bit, as the microphone saves it.</summary>
-        static byte[] Silence()
-        {
-            MemoryStream m = new MemoryStream();
-            BinaryWriter w = new BinaryWriter(m);
-            w.Write("RIFF".ToCharArray()); w.Write(36 + 16000); w.Write("WAVEfmt ".ToCharArray());
-            w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
-            w.Write("data".ToCharArray()); w.Write(16000); w.Write(new byte[16000]);
-            return m.ToArray();
-        }
-
         string[] Texts(string panel)
         {
             return Get<TableLayoutPanel>(panel).Controls.OfType<Label>().Select(l => l.Text).ToArray();
@@ -122,7 +102,7 @@ namespace NewConcept.Tests
             Directory.CreateDirectory(Path.Combine(Dir, "save", folder));
             for (int n = 1; n <= 3; n++)
             {
-                File.WriteAllBytes(Path.Combine(Dir, "save", folder, "205001_" + n + "_1.wav"), Silence());
+                File.WriteAllBytes(Path.Combine(Dir, "save", folder, "205001_" + n + "_1.wav"), File.ReadAllBytes(Mic(0, 1)));
             }
             Db("UPDATE voa SET sentenceNum=3 WHERE voaId=205001");
             Db("INSERT INTO draft_box(voa_id, file, num, start, time) VALUES (205001, '" + folder + "', 3, '0.5,3.2,6.0', '2026-01-01 10:00:00')");

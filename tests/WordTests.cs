@@ -134,21 +134,7 @@ namespace NewConcept.Tests
             Assert.Equal(0L, Db("SELECT COUNT(1) FROM newword"));
 
             // the microphone hears a steady tone (amplitude 3000): every word scores 3.5
-            string mic = Path.Combine(Dir, "audio", "mic.wav");
-            byte[] data = new byte[16000];
-            for (int i = 0; i < 8000; i++)
-            {
-                short v = (short)(3000 * Math.Sin(2 * Math.PI * 200 * i / 8000));
-                data[2 * i] = (byte)v;
-                data[2 * i + 1] = (byte)(v >> 8);
-            }
-            using (var w = new BinaryWriter(File.Create(mic)))
-            {
-                w.Write("RIFF".ToCharArray()); w.Write(36 + data.Length); w.Write("WAVEfmt ".ToCharArray());
-                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
-                w.Write("data".ToCharArray()); w.Write(data.Length); w.Write(data);
-            }
-            Environment.SetEnvironmentVariable("STUB_MIC", mic);
+            Mic(3000, 1);
             try
             {
                 Click("label82");
