@@ -43,9 +43,9 @@ namespace NewConcept
             JObject jo = HttpUtils.str_to_json(json);
             Console.WriteLine("jo---" + jo);
             tableLayoutPanel1.Controls.Clear();
-            // The loop always builds exactly five rows, taken from the first rows of the series,
-            // which is page 1.
-            for (int i = 0; i < 5; i++)
+            // The loop builds at most five rows, as many as the series holds, taken from its first
+            // rows, which is page 1.
+            for (int i = 0; i < 5 && i < dt.Rows.Count; i++)
             {
                 string picUrl = jo["data"][i]["pic"].ToString();
 

@@ -320,7 +320,7 @@ namespace NewConcept
 
             tableLayoutPanel2.Controls.Clear();
 
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < dt.Rows.Count; i++)
             {
 
                 String imgUrl = jo["data"][i]["pic"].ToString();
@@ -410,7 +410,7 @@ namespace NewConcept
 
             tableLayoutPanel2.Controls.Clear();
 
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < dt.Rows.Count; i++)
             {
 
                 String imgUrl = jo["data"][i]["pic"].ToString();

@@ -1,5 +1,5 @@
 -- Stand-in for the publisher's lesson catalog that the real program ships in its database:
--- a small invented catalog (books 205, 206, 217, 218, 222), consistent with stubs/content.json.
+-- a small invented catalog (books 205-237, one lesson or more each), consistent with stubs/content.json.
 -- Loaded after src/newconcept.sql. series = category = book id; texts come from the server (sentenceNum 0).
 BEGIN;
 INSERT INTO voa(voaId,title,titleCn,descCn,pic,sound,readCount,series,category,sentenceNum,download,createTime) VALUES
@@ -20,6 +20,16 @@ INSERT INTO voa(voaId,title,titleCn,descCn,pic,sound,readCount,series,category,s
 (206003,'Lesson 3 Clothes','第3课 衣服','说说自己的衣服。','http://static.quabetix.cn/images/voa/206003.jpg','/206/206003.mp3',318,206,206,0,0,'2024-03-01'),
 (206004,'Lesson 4 Sports','第4课 运动','说说自己会做的运动。','http://static.quabetix.cn/images/voa/206004.jpg','/206/206004.mp3',355,206,206,0,0,'2024-03-01'),
 (206005,'Lesson 5 Bedtime','第5课 睡觉时间','睡前说晚安。','http://static.quabetix.cn/images/voa/206005.jpg','/206/206005.mp3',392,206,206,0,0,'2024-03-01'),
+(207001,'Lesson 1 My Schoolbag','第1课 我的书包','说说书包里有什么。','http://static.quabetix.cn/images/voa/207001.jpg','/207/207001.mp3',149,207,207,0,0,'2024-03-01'),
+(208001,'Lesson 1 The Farm','第1课 农场','认识农场里的动物。','http://static.quabetix.cn/images/voa/208001.jpg','/208/208001.mp3',156,208,208,0,0,'2024-03-01'),
+(209001,'Lesson 1 New Friends','第1课 新朋友','问一问新朋友的年龄。','http://static.quabetix.cn/images/voa/209001.jpg','/209/209001.mp3',163,209,209,0,0,'2024-03-01'),
+(210001,'Lesson 1 My Home','第1课 我的家','介绍家里的房间。','http://static.quabetix.cn/images/voa/210001.jpg','/210/210001.mp3',170,210,210,0,0,'2024-03-01'),
+(211001,'Lesson 1 Seasons','第1课 季节','说说喜欢的季节。','http://static.quabetix.cn/images/voa/211001.jpg','/211/211001.mp3',177,211,211,0,0,'2024-03-01'),
+(212001,'Lesson 1 Shopping','第1课 购物','学会问价钱。','http://static.quabetix.cn/images/voa/212001.jpg','/212/212001.mp3',184,212,212,0,0,'2024-03-01'),
+(213001,'Lesson 1 My Day','第1课 我的一天','说说一天做的事。','http://static.quabetix.cn/images/voa/213001.jpg','/213/213001.mp3',191,213,213,0,0,'2024-03-01'),
+(214001,'Lesson 1 Hobbies','第1课 爱好','谈论自己的爱好。','http://static.quabetix.cn/images/voa/214001.jpg','/214/214001.mp3',198,214,214,0,0,'2024-03-01'),
+(215001,'Lesson 1 Travel','第1课 旅行','说说假期去了哪里。','http://static.quabetix.cn/images/voa/215001.jpg','/215/215001.mp3',205,215,215,0,0,'2024-03-01'),
+(216001,'Lesson 1 Growing Up','第1课 成长','说说自己的变化。','http://static.quabetix.cn/images/voa/216001.jpg','/216/216001.mp3',212,216,216,0,0,'2024-03-01'),
 (217001,'Lesson 1 Meeting Friends','第1课 认识新朋友','开学第一天认识新同学。','http://static.quabetix.cn/images/voa/217001.jpg','/217/217001.mp3',429,217,217,0,0,'2024-03-01'),
 (217002,'Lesson 2 My Things','第2课 我的物品','找到物品的主人。','http://static.quabetix.cn/images/voa/217002.jpg','/217/217002.mp3',466,217,217,0,0,'2024-03-01'),
 (217003,'Lesson 3 Where Is It','第3课 它在哪里','在房间里找东西。','http://static.quabetix.cn/images/voa/217003.jpg','/217/217003.mp3',503,217,217,0,0,'2024-03-01'),
@@ -30,11 +40,29 @@ INSERT INTO voa(voaId,title,titleCn,descCn,pic,sound,readCount,series,category,s
 (218003,'Lesson 3 Getting to School','第3课 上学路上','说说怎样去上学。','http://static.quabetix.cn/images/voa/218003.jpg','/218/218003.mp3',688,218,218,0,0,'2024-03-01'),
 (218004,'Lesson 4 Rules','第4课 规则','了解学校的规则。','http://static.quabetix.cn/images/voa/218004.jpg','/218/218004.mp3',725,218,218,0,0,'2024-03-01'),
 (218005,'Lesson 5 At the Zoo','第5课 在动物园','在动物园里谈论动物。','http://static.quabetix.cn/images/voa/218005.jpg','/218/218005.mp3',762,218,218,0,0,'2024-03-01'),
+(219001,'Lesson 1 Holidays','第1课 假期','谈论假期经历。','http://static.quabetix.cn/images/voa/219001.jpg','/219/219001.mp3',233,219,219,0,0,'2024-03-01'),
+(220001,'Lesson 1 Health','第1课 健康','学会说身体不舒服。','http://static.quabetix.cn/images/voa/220001.jpg','/220/220001.mp3',240,220,220,0,0,'2024-03-01'),
+(221001,'Lesson 1 Learning English','第1课 学英语','交流学英语的方法。','http://static.quabetix.cn/images/voa/221001.jpg','/221/221001.mp3',247,221,221,0,0,'2024-03-01'),
 (222001,'Lesson 1 Hello','第1课 你好','和新同学打招呼。','http://static.quabetix.cn/images/voa/222001.jpg','/222/222001.mp3',799,222,222,0,0,'2024-03-01'),
 (222002,'Lesson 2 Colours','第2课 颜色','跟着老师认颜色。','http://static.quabetix.cn/images/voa/222002.jpg','/222/222002.mp3',336,222,222,0,0,'2024-03-01'),
 (222003,'Lesson 3 Look at Me','第3课 看看我','认识身体部位。','http://static.quabetix.cn/images/voa/222003.jpg','/222/222003.mp3',373,222,222,0,0,'2024-03-01'),
 (222004,'Lesson 4 Animals','第4课 动物','认识可爱的动物。','http://static.quabetix.cn/images/voa/222004.jpg','/222/222004.mp3',410,222,222,0,0,'2024-03-01'),
-(222005,'Lesson 5 Let''s Eat','第5课 我们吃饭吧','学会礼貌地要吃的和喝的。','http://static.quabetix.cn/images/voa/222005.jpg','/222/222005.mp3',447,222,222,0,0,'2024-03-01');
+(222005,'Lesson 5 Let''s Eat','第5课 我们吃饭吧','学会礼貌地要吃的和喝的。','http://static.quabetix.cn/images/voa/222005.jpg','/222/222005.mp3',447,222,222,0,0,'2024-03-01'),
+(223001,'Lesson 1 Welcome','第1课 欢迎','欢迎新同学。','http://static.quabetix.cn/images/voa/223001.jpg','/223/223001.mp3',261,223,223,0,0,'2024-03-01'),
+(224001,'Lesson 1 My Classroom','第1课 我的教室','介绍自己的教室。','http://static.quabetix.cn/images/voa/224001.jpg','/224/224001.mp3',268,224,224,0,0,'2024-03-01'),
+(225001,'Lesson 1 Our School','第1课 我们的学校','认识学校里的地方。','http://static.quabetix.cn/images/voa/225001.jpg','/225/225001.mp3',275,225,225,0,0,'2024-03-01'),
+(226001,'Lesson 1 My Teachers','第1课 我的老师','描述自己的老师。','http://static.quabetix.cn/images/voa/226001.jpg','/226/226001.mp3',282,226,226,0,0,'2024-03-01'),
+(227001,'Lesson 1 Weekend','第1课 周末','说说周末做什么。','http://static.quabetix.cn/images/voa/227001.jpg','/227/227001.mp3',289,227,227,0,0,'2024-03-01'),
+(228001,'Lesson 1 Asking the Way','第1课 问路','学会问路。','http://static.quabetix.cn/images/voa/228001.jpg','/228/228001.mp3',296,228,228,0,0,'2024-03-01'),
+(229001,'Lesson 1 How Tall Are You','第1课 你有多高','比一比身高。','http://static.quabetix.cn/images/voa/229001.jpg','/229/229001.mp3',303,229,229,0,0,'2024-03-01'),
+(230001,'Lesson 1 Good Morning','第1课 早上好','学会早上问好。','http://static.quabetix.cn/images/voa/230001.jpg','/230/230001.mp3',310,230,230,0,0,'2024-03-01'),
+(231001,'Lesson 1 My Pencil Box','第1课 我的文具盒','说说文具盒里的东西。','http://static.quabetix.cn/images/voa/231001.jpg','/231/231001.mp3',317,231,231,0,0,'2024-03-01'),
+(232001,'Lesson 1 Time','第1课 时间','学会说时间。','http://static.quabetix.cn/images/voa/232001.jpg','/232/232001.mp3',324,232,232,0,0,'2024-03-01'),
+(233001,'Lesson 1 Food I Like','第1课 我喜欢的食物','说说爱吃的东西。','http://static.quabetix.cn/images/voa/233001.jpg','/233/233001.mp3',331,233,233,0,0,'2024-03-01'),
+(234001,'Lesson 1 The Library','第1课 图书馆','在图书馆借书。','http://static.quabetix.cn/images/voa/234001.jpg','/234/234001.mp3',338,234,234,0,0,'2024-03-01'),
+(235001,'Lesson 1 Sports Day','第1课 运动会','谈论运动会。','http://static.quabetix.cn/images/voa/235001.jpg','/235/235001.mp3',345,235,235,0,0,'2024-03-01'),
+(236001,'Lesson 1 Saving Water','第1课 节约用水','学会保护环境。','http://static.quabetix.cn/images/voa/236001.jpg','/236/236001.mp3',352,236,236,0,0,'2024-03-01'),
+(237001,'Lesson 1 Saying Goodbye','第1课 毕业告别','小学毕业说再见。','http://static.quabetix.cn/images/voa/237001.jpg','/237/237001.mp3',359,237,237,0,0,'2024-03-01');
 INSERT INTO talk_show_words(book_id,unit_id,word,pron,def,Sentence,Sentence_cn,Sentence_audio) VALUES
 (205,1,'hello','h%C9%99%CB%88l%C9%99%CA%8A','int. 你好','Hello, Miss Li.','李老师，您好。','http://static.quabetix.cn/words/sentence/hello.mp3'),
 (205,1,'face','fe%C9%AAs','n. 脸','Wash your face.','洗洗你的脸。','http://static.quabetix.cn/words/sentence/face.mp3'),
@@ -92,4 +120,9 @@ INSERT INTO voa_word(word,def) VALUES
 ('school','n. 学校'),
 ('teacher','n. 老师');
 INSERT INTO levelsNumber(uid,bookID,passNums) VALUES (928,205,1),(928,217,1);
+-- Every other book: one unit of two words (cat, dog) and its levelsNumber row.
+INSERT INTO talk_show_words(book_id,unit_id,word,pron,def,Sentence,Sentence_cn,Sentence_audio)
+SELECT DISTINCT category,1,word,pron,def,Sentence,Sentence_cn,Sentence_audio FROM voa, talk_show_words
+WHERE category NOT IN (205,217) AND book_id=205 AND word IN ('cat','dog');
+INSERT INTO levelsNumber(uid,bookID,passNums) SELECT DISTINCT 928,category,1 FROM voa WHERE category NOT IN (205,217);
 COMMIT;

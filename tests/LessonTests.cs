@@ -175,6 +175,14 @@ namespace NewConcept.Tests
             Assert.False(Get<Panel>("panel4").Visible);
             Assert.Equal("http://static.quabetix.cn/video/voa/205/" + others[4] + ".mp4", Url());
             Assert.Empty(Boxes);
+
+            // from 205011, near the end of the book, 配音秀 lists the one lesson after it
+            Click("pictureBox18");
+            Click("label6");
+            Click("label6");
+            Click(Rows("tableLayoutPanel1")[0]);
+            Click("label7");
+            Assert.Equal(new[] { "205012" }, Rows("tableLayoutPanel2").Select(l => book[l.Text]));
         }
     }
 }

@@ -116,6 +116,10 @@ namespace NewConcept.Tests
             Click("label94");
             Assert.Equal("7年级上（人教版）", Get<Label>("label91").Text);
             Assert.Contains((string)Db("SELECT title FROM voa WHERE voaId=217001"), Lessons()[0]);
+            Click("label94");
+            Click("label94");
+            Assert.Equal("8年级上（人教版）", Get<Label>("label91").Text);
+            Assert.Equal(new[] { "第1课 假期\r\n\r\nLesson 1 Holidays" }, Lessons());
 
             Click("button2");
             Assert.Equal(new[] { "还没登录，请先登录" }, Boxes);

@@ -74,6 +74,13 @@ namespace NewConcept.Tests
             Assert.Single(Boxes);
             Assert.Equal("Unit3单词", Get<Label>("label30").Text.Trim());
             Assert.Equal(5, Texts("tableLayoutPanel14").Length / 3);
+
+            // a member opens the unit of another book (2年级上, book 207)
+            Click("button3");
+            Click("pictureBox10");
+            Assert.Equal("2年级上（新起点）共2个单词", Get<Label>("label28").Text);
+            Click(Unit(1));
+            Assert.Equal(new[] { "1.cat", "2.dog" }, Texts("tableLayoutPanel14").Where(t => t.Contains('.')));
         }
 
         [Fact]
