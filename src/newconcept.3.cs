@@ -698,7 +698,7 @@ namespace NewConcept
 
                 label17.Hide();
                 label13.Tag = "配音中";
-                list.Add(start);
+                if (!list.Contains(start)) list.Add(start);
                 startRecording();
                 label13.Image = Image.FromFile(Application.StartupPath + "/image/luyin.png");
                 axWindowsMediaPlayer1.Ctlcontrols.currentPosition = start;
@@ -735,6 +735,10 @@ namespace NewConcept
                 {
                     System.Console.WriteLine(ex);
                 }
+                list.Clear();
+                dicScore.Clear();
+                dicUrl.Clear();
+                dicDur.Clear();
 
                 dubPageNow = 1;
                 string sql = "SELECT * FROM voaText WHERE voaId =" + dubID;

@@ -328,9 +328,9 @@ namespace NewConcept
                 // list exactly; with ticks every 100 ms, a position of 12.34 becomes 12.3.
                 string appC = Convert.ToDouble(appCurrent).ToString("0.0");
                 double appCD = double.Parse(appC);
-                // Once the position passes the media duration, the timer is closed and no more
+                // Once the position reaches the media duration, the timer is closed and no more
                 // recordings are started.
-                if (appCD <= appTotal)
+                if (appCD < appTotal)
                 {
                     // Each time the preview track reaches a listed start time, the previous local
                     // clip is cut off and the next sentence's recording starts over it.

@@ -728,6 +728,7 @@ namespace NewConcept
                     string voa = voaID.Substring(0, 3);
                     string path1 = path + @"\save\" + voaID + ".mp4";
                     axWindowsMediaPlayer1.URL = path1;
+                    axWindowsMediaPlayer1.settings.mute = false;
 
                     if (int.Parse(sentenceNum) == 0)
                     {
@@ -781,7 +782,7 @@ namespace NewConcept
                 double totalLength = axWindowsMediaPlayer2.currentMedia.duration;
                 double currTime = axWindowsMediaPlayer2.Ctlcontrols.currentPosition;
                 double currentTime = double.Parse(Convert.ToDouble(currTime).ToString("0.0"));
-                if (currentTime <= totalLength)
+                if (currentTime < totalLength)
                 {
                     //播放中    
                     if (doubleDraftBoxList.Contains(currentTime))

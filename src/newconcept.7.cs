@@ -79,6 +79,9 @@ namespace NewConcept
             // Pages are numbered from 1, and rows are read at dubPageNow - 1.
             dubPageNow = 1;
             label139.Text = sen;
+            tableLayoutPanel8.Controls.Clear();
+            tableLayoutPanel8.Controls.Add(label139);
+            label141.Hide();
             label140.Text = senCn;
             label133.Text = "1/" + senNum;
            
@@ -573,6 +576,10 @@ namespace NewConcept
                 //关闭录音
                 label135.Text = "录音";
                 label135.ForeColor = Color.Black;
+                // The header records the sentence on its page, whatever row was recorded last.
+                newsID = dubJO["data"][dubPageNow - 1]["voaId"].ToString();
+                paraID = dubJO["data"][dubPageNow - 1]["paraId"].ToString();
+                idIndex = dubJO["data"][dubPageNow - 1]["idIndex"].ToString();
                 Console.WriteLine("关闭录音");
                 Console.WriteLine(newsID);
                 Console.WriteLine(paraID);
@@ -644,9 +651,9 @@ namespace NewConcept
             Console.WriteLine("audio---" + audio);
             Console.WriteLine("dubID---" + dubID);
             Console.WriteLine("dubPageNow---" + dubPageNow);
-            // This name matches a saved recording only when the current sentence's paraId equals
-            // dubPageNow and its idIndex is 1.
-            string file = path + "\\audio\\" + dubID + "_" + dubPageNow + "_1.wav";
+            // The header's own sentence, as label135 saved its recording.
+            JToken sentence = dubJO["data"][dubPageNow - 1];
+            string file = path + "\\audio\\" + sentence["voaId"] + "_" + sentence["paraId"] + "_" + sentence["idIndex"] + ".wav";
             Console.WriteLine("file---" + file);
             if (File.Exists(file))
             {

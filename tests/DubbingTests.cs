@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace NewConcept.Tests
@@ -50,15 +51,40 @@ namespace NewConcept.Tests
             Assert.True(File.Exists(Path.Combine(Dir, "audio", "205001_1_1.wav")));
             Mic(3000);
             Assert.Equal("70分", Dub());
+            Click("label12");
+            Assert.Equal("70分", Dub());
 
+            AxWMPLib.AxWindowsMediaPlayer player = Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer2");
             Click("label17");
-            Assert.EndsWith("205001_1_1.wav", Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer2").URL);
+            Assert.EndsWith("205001_2_1.wav", player.URL);
             Click("label18");
             Assert.Equal("准确度：70%", Get<Label>("label21").Text);
-            Assert.Equal("完整度：33%", Get<Label>("label22").Text);
+            Assert.Equal("完整度：67%", Get<Label>("label22").Text);
             Assert.Equal("流畅度：86%", Get<Label>("label23").Text);
+            // the preview's timer stops at the end of the lesson's sound
+            player.Ctlcontrols.currentPosition = player.currentMedia.duration;
+            Assert.True(Until(() => !Get<System.Timers.Timer>("time").Enabled, 3000));
+            Click("label11");
             Click("label11");
             Assert.Equal("前边没有数据了!", Boxes.Last());
+
+            // a second lesson, sentence 1 recorded twice: preview, publish and draft hold only it
+            Click("pictureBox18");
+            Click(Get<TableLayoutPanel>("tableLayoutPanel1").Controls.OfType<Label>().ElementAt(1));
+            Assert.True(Until(() => Db("SELECT count(*) FROM voaText WHERE voaId=205002").ToString() == "4"));
+            Click("label13");
+            Mic(0);
+            Dub();
+            Assert.Equal("0分", Dub());
+            Click("label18");
+            Assert.Equal("准确度：0%", Get<Label>("label21").Text);
+            Assert.Equal("完整度：25%", Get<Label>("label22").Text);
+            Click("label24");
+            Assert.Equal("配音发布成功！", Boxes.Last());
+            JToken dub = JObject.Parse(Web("http://voa.lessons.example/voa/UnicomApi?voaid=205002&protocol=60001&pageNumber=1&pageCounts=50"))["data"].Single(d => (string)d["UserName"] == "xiaoming");
+            Assert.Equal("0", (string)dub["score"]);
+            Click("label25");
+            Assert.Equal("1|0.5", Db("SELECT num || '|' || start FROM draft_box WHERE voa_id=205002"));
         }
 
         [Fact]
@@ -94,6 +120,20 @@ namespace NewConcept.Tests
             Click("label134");
             Assert.Equal(new[] { "请先进行评测！", "请先进行评测！" }, Boxes);
 
+            // a row (sentence 2), then the header on sentence 1: each keeps its own recording
+            Mic(3000);
+            Control[] second = rows[5].Controls.Cast<Control>().ToArray();
+            Click(second[3]);
+            Click(second[3]);
+            string file = Path.Combine(Dir, "audio", "205001_2_1.wav");
+            byte[] row = File.ReadAllBytes(file);
+            Mic(0);
+            Click("label135");
+            Click("label135");
+            Assert.Equal(row, File.ReadAllBytes(file));
+            Click("label134");
+            Assert.EndsWith("205001_1_1.wav", Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer2").URL);
+
             Mic(3000);
             buttons = rows[2].Controls.Cast<Control>().ToArray();
             Click(buttons[3]);
@@ -123,6 +163,11 @@ namespace NewConcept.Tests
             Click("label134");
             Assert.EndsWith("205001_3_1.wav", Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer2").URL);
             Assert.Equal(5, Boxes.Count);
+
+            // opened again, the header shows the plain first sentence and no score
+            Click("label132");
+            Assert.Equal(new Control[] { Get<Label>("label139") }, Get<TableLayoutPanel>("tableLayoutPanel8").Controls.Cast<Control>());
+            Assert.False(Get<Label>("label141").Visible);
         }
     }
 }

@@ -124,6 +124,7 @@ namespace NewConcept.Tests
             Assert.StartsWith((string)Db("SELECT title FROM voa WHERE voaId=205003"), Items().Single().Text);
             Click(Items()[0]);
             Assert.EndsWith("save\\205003.mp4", Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer1").URL);
+            Assert.False(Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer1").settings.mute);
             Click(DeleteIcon(0));
             Assert.Empty(Items());
             Assert.Equal(0L, Db("SELECT download FROM voa WHERE voaId=205003"));
