@@ -448,6 +448,9 @@ namespace NewConcept
 
                 //删除数据库中的用户信息
                 login.status = "failed"; //登录标志置为failed
+                login.vipstatus = "0";
+                login.uid = "";
+                login.username = "";
                 // Clears every row of userLogin, so no saved login remains for later starts.
                 string query = "DELETE  from   userLogin";
                 sqlitehelper.ExecuteNonQuery(sqlitehelper.connStr, CommandType.Text, query);
@@ -628,6 +631,7 @@ namespace NewConcept
             axWindowsMediaPlayer2.Ctlcontrols.pause();
             axWindowsMediaPlayer3.Ctlcontrols.pause();
 
+            pageNumber = 1;
             fillingRankData();
         }
 

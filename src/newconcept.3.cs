@@ -90,6 +90,7 @@ namespace NewConcept
                     panel17.Show();
                     axWindowsMediaPlayer1.URL = "http://static.lessons.example/" + video;
                     axWindowsMediaPlayer1.Ctlcontrols.play();
+                    doClear();
 
                     //获取点赞评论，生成动画
                     string comUrl = "http://voa.lessons.example/voa/UnicomApi?voaid=" + dubID + "&protocol=60001&backId=" + id + "&pageNumber=1&pageCounts=100&format=json&topic=voa&sort=0&platform=android";
@@ -191,6 +192,7 @@ namespace NewConcept
                    panel17.Show();
                    axWindowsMediaPlayer1.URL = "http://static.lessons.example/" + video;
                    axWindowsMediaPlayer1.Ctlcontrols.play();
+                   doClear();
 
                        //获取点赞评论，生成动画
                        string comUrl = "http://voa.lessons.example/voa/UnicomApi?voaid=" + dubID + "&protocol=60001&backId=" + id + "&pageNumber=1&pageCounts=100&format=json&topic=voa&sort=0&platform=android";

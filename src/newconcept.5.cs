@@ -23,11 +23,12 @@ namespace NewConcept
         /// </summary>
         private void showWord(int pageNow)
         {
+            wordPageNow = pageNow;
             //当前页第一个单词位置：（wordPageNow-1）*10
             string sel = "SELECT * FROM talk_show_words WHERE book_id = "+series+" AND unit_id = " + unitID + " LIMIT " + (wordPageNow - 1) * 10 + ",10";
             Console.WriteLine(sel);
-            // The offset comes from the wordPageNow field, which both pager handlers change before
-            // calling. Page 3 gives LIMIT 20,10, i.e. rows 21 to 30.
+            // The offset comes from the page asked for, kept in wordPageNow for both pager
+            // handlers. Page 3 gives LIMIT 20,10, i.e. rows 21 to 30.
             DataTable data = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, sel.ToString(), null);
             String newVocational = sqlitehelper.ToJson(data, "data");
             JObject jooNews = HttpUtils.str_to_json(newVocational);
@@ -461,7 +462,7 @@ namespace NewConcept
             {
 
                 mciReplacement("stop movie");
-                mciReplacement("save movie 1.wav");
+                mciReplacement("save movie " + path + @"\1.wav");
                 mciReplacement("close movie");
                 this.axWindowsMediaPlayer2.Ctlcontrols.pause();
                
@@ -674,8 +675,9 @@ namespace NewConcept
             label83.ForeColor = Color.Red;
             this.axWindowsMediaPlayer2.Ctlcontrols.pause();
             string file = path + @"\1.wav";
-            // Points the player at the last saved recording in path.
+            // Points the player at the last saved recording in path and plays it.
             this.axWindowsMediaPlayer2.URL = file;
+            this.axWindowsMediaPlayer2.Ctlcontrols.play();
             label83.ForeColor = Color.Black;
         }
 
@@ -753,6 +755,13 @@ namespace NewConcept
             else
             {
                 Console.WriteLine("开始闯关");
+                // 开始闯关 itself starts a new challenge: question 1, no answers yet.
+                if (sender == label29)
+                {
+                    countWord = 0;
+                    trueNums = 0;
+                    wordList.Clear();
+                }
                 this.tableLayoutPanel16.Show();
                 this.panel5.Show();
                 this.panel7.Show();

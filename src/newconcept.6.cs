@@ -115,11 +115,11 @@ namespace NewConcept
 
         private void label41_Click(object sender, EventArgs e)
         {
-            countWord = 0;
-            trueNums = 0;
             DialogResult dr = MessageBox.Show("尚未闯关成功，即将退出？", "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
             if (dr == DialogResult.OK)
             {
+                countWord = 0;
+                trueNums = 0;
                 panel9.Hide();
                 panel10.Hide();
             }

@@ -148,7 +148,7 @@ namespace NewConcept
                 // With 9 right of 10 words, 0.9 unlocks pass. With 8 of 10, 0.8 is not greater, so
                 // the previous lesson is kept. If old is 0, the result is Infinity (which unlocks)
                 // or NaN when right is also 0 (which does not).
-                float ftemp = (float) right / (float) old;
+                double ftemp = (double) right / (double) old;
                 Console.WriteLine("ftemp---" + ftemp);
                 if (ftemp > 0.8)
                 {

@@ -245,6 +245,7 @@ namespace NewConcept
             // Changing SelectedItem can raise comboBox4_SelectedIndexChanged, which loads the same
             // daily ranking again.
             this.comboBox4.SelectedItem = "今天";
+            startRank = 1;
             typeRank = "D";
             fillingHead(typeRank);
             filling(0, typeRank);
@@ -483,6 +484,7 @@ namespace NewConcept
         /// <param name="e"></param>
         private void comboBox4_SelectedIndexChanged(object sender, EventArgs e)
         {
+            startRank = 1;
 
             // Any selection other than 今天 or 本周 loads the monthly ranking ("M").
             if (comboBox4.SelectedItem == "今天")
@@ -592,7 +594,7 @@ namespace NewConcept
             {
                 System.Console.WriteLine("comment---" + commentStr);
                 //通过URL提交评论
-                string Url2 = "http://comments.example/voa/UnicomApi?voaid=" + dubID + "&backId=" + agreeID + "&shuoshuotype=0&format=json&show=yes&topic=voa&userid=" + login.uid + "&protocol=60002&content=" + commentStr + "&username=" + login.username;
+                string Url2 = "http://comments.example/voa/UnicomApi?voaid=" + dubID + "&backId=" + agreeID + "&shuoshuotype=0&format=json&show=yes&topic=voa&userid=" + login.uid + "&protocol=60002&content=" + System.Web.HttpUtility.UrlEncode(commentStr) + "&username=" + login.username;
                 string result3 = NewConcept.common.HttpUtils.Get(Url2, System.Text.Encoding.GetEncoding("utf-8"));
                 // The box is cleared, and the comment is shown locally, without checking result3.
                 this.textBox2.Text = "";

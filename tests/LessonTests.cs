@@ -103,6 +103,14 @@ namespace NewConcept.Tests
             Click("label59");
             Assert.Equal("1", Texts("tableLayoutPanel18", "labelRank")[0]);
             Assert.Equal(3, Boxes.Count);
+
+            // from page 2 to the dubs of a lesson with one page
+            Click("label60");
+            Click("pictureBox18");
+            Click("label6");
+            Click(Rows("tableLayoutPanel1")[0]);
+            Click("label9");
+            Assert.Equal(new[] { "1", "2" }, Texts("tableLayoutPanel18", "labelRank"));
         }
 
         [Fact]
@@ -136,18 +144,23 @@ namespace NewConcept.Tests
             Assert.Equal(new[] { "已经点过赞了！" }, Boxes);
             Assert.Equal((likes + 1).ToString(), Get<Label>("label64").Text);
 
-            Get<TextBox>("textBox2").Text = "读得真棒";
+            Get<TextBox>("textBox2").Text = "Tom & Amy #1 读得真棒";
             Click("label63");
-            Assert.Equal("读得真棒", panel18.Controls.OfType<Label>().Last().Text);
+            Assert.Equal("Tom & Amy #1 读得真棒", panel18.Controls.OfType<Label>().Last().Text);
             Assert.Equal("", Get<TextBox>("textBox2").Text);
             JToken mine = JObject.Parse(Web(comments))["data"].Last;
-            Assert.Equal("读得真棒", (string)mine["ShuoShuo"]);
+            Assert.Equal("Tom & Amy #1 读得真棒", (string)mine["ShuoShuo"]);
             Assert.Equal("xiaoming", (string)mine["UserName"]);
 
             Get<TextBox>("textBox2").Text = "  ";
             Click("label63");
             Assert.Equal("评论内容不能为空！", Boxes.Last());
             Assert.Equal(said.Length + 1, panel18.Controls.Count);
+
+            // another dub from 排行 scrolls only its own comments (none: "好")
+            Click("label9");
+            Click(Rows("tableLayoutPanel18").First(l => l.Text == "lili"));
+            Assert.Equal(new[] { "好" }, panel18.Controls.OfType<Label>().Select(l => l.Text));
         }
 
         [Fact]

@@ -71,6 +71,18 @@ namespace NewConcept.Tests
             Assert.Equal("没有数据了", Boxes.Last());
             Click("label56");
             Assert.Equal("1", Texts("tableLayoutPanel6")[0]);
+
+            // another period, or the ranking opened again, starts on page 1 and pages from there
+            Click("label55");
+            period.SelectedItem = "本周";
+            Click("label55");
+            Assert.Equal("11", Texts("tableLayoutPanel6")[0]);
+            Click("label84");
+            Click("label55");
+            Click("label84");
+            Assert.Equal("1", Texts("tableLayoutPanel6")[0]);
+            Click("label55");
+            Assert.Equal("11", Texts("tableLayoutPanel6")[0]);
         }
 
         [Fact]

@@ -49,7 +49,15 @@ namespace NewConcept.Tests
             Assert.Equal("登录", Get<Button>("button9").Text);
             Assert.Null(Db("SELECT loginName FROM userLogin"));
 
-            LogIn("xiaoming", "123456");
+            Web("http://api.quabetix.cn/stub/vip?uid=928&vip=1");
+            try
+            {
+                LogIn("xiaoming", "123456");
+            }
+            finally
+            {
+                Web("http://api.quabetix.cn/stub/vip?uid=928&vip=0");
+            }
             Assert.Equal("退出登录", Get<Button>("button9").Text);
             Assert.Equal("xiaoming", Get<Label>("label20").Text);
             Assert.Equal("xiaoming", Db("SELECT loginName FROM userLogin"));
@@ -59,6 +67,11 @@ namespace NewConcept.Tests
             Assert.Equal("failed", login.status);
             Assert.Null(Db("SELECT loginName FROM userLogin"));
             Assert.Equal(80, Get<PictureBox>("pictureBox2").Image.Width);
+
+            // the member is gone with the login: row 4 asks for VIP again
+            Answers.Enqueue(DialogResult.Cancel);
+            Click(Get<TableLayoutPanel>("tableLayoutPanel1").Controls.OfType<Label>().ElementAt(3));
+            Assert.Equal("体验结束，请充值VIP", Boxes.Last());
         }
 
         [Fact]

@@ -30,20 +30,21 @@ namespace NewConcept.Tests
             return Get<TableLayoutPanel>(panel).Controls.OfType<Label>().Select(l => l.Text).ToArray();
         }
 
-        /// <summary>Answers every question of the open unit, the first `wrong` of them wrongly.</summary>
-        void Challenge(int wrong)
+        /// <summary>Answers every question of unit 1 of the open book, the first `wrong` of them wrongly.</summary>
+        void Challenge(int wrong, int book = 205)
         {
             Click("label29");
             TableLayoutPanel quiz = Get<TableLayoutPanel>("tableLayoutPanel16");
-            for (int q = 0; q < 12; q++)
+            long count = (long)Db("SELECT COUNT(1) FROM talk_show_words WHERE book_id=" + book + " AND unit_id=1");
+            for (int q = 0; q < count; q++)
             {
                 Label[] rows = quiz.Controls.OfType<Label>().ToArray();
                 Assert.Equal(5, rows.Length);
-                Assert.Equal((string)Db("SELECT word FROM talk_show_words WHERE book_id=205 AND unit_id=1 LIMIT " + q + ",1"), rows[0].Text);
+                Assert.Equal((string)Db("SELECT word FROM talk_show_words WHERE book_id=" + book + " AND unit_id=1 LIMIT " + q + ",1"), rows[0].Text);
                 Label right = Get<Label>("labelExp1");
                 Assert.Contains(right, rows);
                 Click(q < wrong ? rows.Skip(1).First(l => l.Text != right.Text) : right);
-                Assert.Equal(q + 1 + "/12", Get<Label>("label40").Text);
+                Assert.Equal(q + 1 + "/" + count, Get<Label>("label40").Text);
                 Click(quiz.Controls.OfType<Label>().Last());
             }
         }
@@ -142,6 +143,7 @@ namespace NewConcept.Tests
 
             // the microphone hears a steady tone (amplitude 3000): every word scores 3.5
             Mic(3000, 1);
+            Environment.CurrentDirectory = Path.GetTempPath();
             try
             {
                 Click("label82");
@@ -150,6 +152,7 @@ namespace NewConcept.Tests
             }
             finally
             {
+                Environment.CurrentDirectory = Dir;
                 Environment.SetEnvironmentVariable("STUB_MIC", null);
             }
             Assert.Equal("当前评测成绩为：70分", Get<Label>("label42").Text);
@@ -158,6 +161,7 @@ namespace NewConcept.Tests
             Assert.All(words, l => Assert.Equal(System.Drawing.Color.Green, l.ForeColor));
             Click("label83");
             Assert.EndsWith("1.wav", player.URL);
+            Assert.True(Until(() => player.Ctlcontrols.currentPosition > 0, 2000));
 
             for (int i = 0; i < 10; i++) Click("label35");
             Assert.Equal("11/12", Get<Label>("label36").Text);
@@ -176,19 +180,38 @@ namespace NewConcept.Tests
         public void J17_Challenge()
         {
             Words(1);
+            Click("label73");
             Challenge(3);
             Assert.Equal(new[] { "闯关失败共做：12题，做对9题，正确比例：75.00%" }, Boxes);
             JObject held = JObject.Parse(Web("http://daxue.quabetix.cn/ecollege/getExamDetailNew.jsp?uid=928&lesson=205"));
             Assert.Equal(9, (int)held["totalRight"]);
             Assert.Equal(new[] { "1", "2", "3" }, held["dataWrong"].Select(e => (string)e["TestId"]));
 
+            // begun from page 2 of the list, the unit opens again on page 1
+            Click(Unit(1));
+            Assert.Equal("1.hello", Texts("tableLayoutPanel14")[0]);
             Click("label29");
             Answers.Enqueue(DialogResult.Cancel);
             Click("label41");
             Assert.Equal("尚未闯关成功，即将退出？", Boxes[1]);
             Assert.True(Get<Panel>("panel10").Visible);
+            Click(Get<Label>("labelExp1"));
+            Click(Get<TableLayoutPanel>("tableLayoutPanel16").Controls.OfType<Label>().Last());
+            Assert.Equal("2/12", Get<Label>("label40").Text);
+
+            // left by the menu: the challenge of 1年级下 starts at question 1 and sends only its answers
+            Click("button3");
+            Click("pictureBox9");
+            Click(Unit(1));
+            Challenge(0, 206);
+            Assert.Equal("恭喜您成功闯过1关，共学习单词2个", Boxes[2]);
+            held = JObject.Parse(Web("http://daxue.quabetix.cn/ecollege/getExamDetailNew.jsp?uid=928&lesson=206"));
+            Assert.Equal(new[] { "1", "2" }, held["dataRight"].Select(e => (string)e["TestId"]));
+            Assert.Empty(held["dataWrong"]);
+
+            Click("label29");
             Click("label41");
-            Assert.Equal(3, Boxes.Count);
+            Assert.Equal(4, Boxes.Count);
             Assert.False(Get<Panel>("panel10").Visible);
         }
 
@@ -207,6 +230,13 @@ namespace NewConcept.Tests
             Assert.Equal(12L, Db("SELECT COUNT(1) FROM word_break"));
             Assert.Equal(1L, Db("SELECT passNums FROM levelsNumber WHERE bookID=205"));
             Assert.Equal(3, Get<TableLayoutPanel>("tableLayoutPanel13").Controls.Count);
+
+            // 7年级上: 4 of 5 right is exactly 80%, which does not pass its unit 1
+            Click("label94");
+            Click(Unit(1));
+            Challenge(1, 217);
+            Click("pictureBox39");
+            Assert.Equal(0L, Db("SELECT passNums FROM levelsNumber WHERE bookID=217"));
         }
 
         [Fact]
