@@ -36,10 +36,6 @@ namespace NewConcept
 
         private void button1_Click(object sender, EventArgs e)
         {
-            if (textBox1.Text.Trim().Length == 0)
-            {
-                return;
-            }
             string url = "https://ai.langlab.example/nlp/sendmessage/?uid=" + login.uid + "&groupid=" + groupid
                 + "&groupuname=" + HttpUtility.UrlEncode(login.username) + "&content=" + HttpUtility.UrlEncode(textBox1.Text);
             JObject jo = HttpUtils.str_to_json(HttpUtils.Get(url, Encoding.UTF8));
@@ -47,10 +43,6 @@ namespace NewConcept
             {
                 textBox1.Text = "";
                 showMessages();
-            }
-            else
-            {
-                MessageBox.Show("发送失败", "提示");
             }
         }
     }

@@ -3,7 +3,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Data;
 using System.Data.SQLite;
-using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web;
@@ -36,16 +35,7 @@ namespace NewConcept
             MD5 md5 = MD5.Create();
             string md5Pwd = BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(password))).Replace("-", "").ToLower();
             string url = "http://api.quabetix.cn/user/login.jsp?username=" + HttpUtility.UrlEncode(loginName) + "&password=" + md5Pwd + "&format=json";
-            JObject jo;
-            try
-            {
-                jo = HttpUtils.str_to_json(HttpUtils.Get(url, Encoding.UTF8));
-            }
-            catch (WebException)
-            {
-                message = "网络连接失败";
-                return;
-            }
+            JObject jo = HttpUtils.str_to_json(HttpUtils.Get(url, Encoding.UTF8));
             if (jo == null || jo["result"].ToString() != "success")
             {
                 message = jo == null ? "登录失败" : jo["message"].ToString();
@@ -61,11 +51,6 @@ namespace NewConcept
 
         private void button1_Click(object sender, EventArgs e)
         {
-            if (textBox1.Text.Trim() == "" || textBox2.Text == "")
-            {
-                MessageBox.Show("用户名和密码不能为空！", "提示");
-                return;
-            }
             userLogin(textBox1.Text.Trim(), textBox2.Text);
             if (status != "success")
             {

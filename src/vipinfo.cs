@@ -8,14 +8,7 @@ namespace NewConcept
         public vipinfo(string url, string name, string vip, string expiretime)
         {
             InitializeComponent();
-            try
-            {
-                pictureBox1.Load(url);
-            }
-            catch
-            {
-                Console.Write("头像加载失败");
-            }
+            pictureBox1.Load(url);
             label1.Text = name;
             label2.Text = vip == "1" ? "VIP会员" : "普通用户";
             label3.Text = "到期时间：" + expiretime;

@@ -3,7 +3,7 @@
 likes, speech scoring, dictionary, rankings, study group, word-test records, update appcast,
 pictures and media).  See shared standins.md, section 4.  Python 3 standard library + `openssl`.
 
-  python3 stubs/server.py PORT [--app-version 1.0.0.0] [--ca-dir DIR] [--content FILE] [--quiet]
+  python3 stubs/server.py PORT [--app-version 1.0.0.0] [--ca-dir DIR]
 
 An HTTP proxy on 127.0.0.1:PORT (PORT 0 picks a free one); the program reaches it through
 http_proxy=http://127.0.0.1:PORT.  Absolute-URI requests are served directly; CONNECT host:443
@@ -136,11 +136,7 @@ def wav_samples(b):
             data = b[pos + 8:pos + 8 + size]
             break
         pos += 8 + size + (size & 1)
-    if fmt is None or data is None or fmt[0] not in (1, 0xFFFE):
-        return None
-    if fmt[5] == 8:
-        return [(x - 128) * 256 for x in data]
-    if fmt[5] != 16:
+    if fmt is None or data is None or fmt[0] != 1 or fmt[5] != 16:
         return None
     a = array.array("h")
     a.frombytes(data[:len(data) // 2 * 2])
@@ -163,8 +159,8 @@ def score(sentence, samples):
 
 
 def multipart(body, ctype):
-    """Fields and files of a multipart body, also as the program's HttpPostData writes it: the
-    file part's filename unquoted and no CRLF between the file's bytes and the next boundary."""
+    """Fields and files of a multipart body as the program's HttpPostData writes it: the file
+    part's filename unquoted and no CRLF between the file's bytes and the next boundary."""
     m = re.search(r'boundary="?([^";]+)"?', ctype or "")
     fields, files = {}, {}
     if not m:
@@ -179,15 +175,10 @@ def multipart(body, ctype):
             continue
         head = head.decode("utf-8", "replace")
         nm = re.search(r'(?<![\w-])name="([^"]*)"', head)
-        fn = re.search(r'filename=("?)([^\r\n]*)', head)
         if not nm:
             continue
-        if fn:
-            if data[:4] == b"RIFF" and len(data) >= 8 + struct.unpack("<I", data[4:8])[0]:
-                data = data[:8 + struct.unpack("<I", data[4:8])[0]]
-            elif fn.group(1) and data.endswith(b"\r\n"):
-                data = data[:-2]
-            files[nm.group(1)] = (fn.group(2).rstrip('"'), data)
+        if "filename=" in head:
+            files[nm.group(1)] = data
         else:
             fields[nm.group(1)] = (data[:-2] if data.endswith(b"\r\n") else data).decode("utf-8", "replace")
     return fields, files
@@ -271,8 +262,8 @@ class Service:
             if not cs:
                 return {"Message": "no data", "Counts": 0, "data": []}
             return {"Message": "OK", "Counts": len(cs), "data": [
-                {"id": c["id"], "ShuoShuoType": 0, "ShuoShuo": c["text"], "UserName": c["username"], "Userid": c["uid"],
-                 "CreateDate": stamp(c["t"]), "backList": [{"agreeCount": str(dub["likes"])}]} for c in cs]}
+                {"ShuoShuoType": 0, "ShuoShuo": c["text"], "UserName": c["username"],
+                 "backList": [{"agreeCount": str(dub["likes"])}]} for c in cs]}
         if p == "60001":
             try:
                 page, per = max(1, int(g("pageNumber", "1"))), max(1, int(g("pageCounts", "10")))
@@ -281,8 +272,8 @@ class Service:
             ds = sorted(s.dubs(lambda d: d["voaid"] == g("voaid")), key=lambda d: (-d["score"], -d["t"]))
             return {"Message": "OK", "TotalPage": max(1, -(-len(ds) // per)), "Counts": len(ds), "data": [
                 {"id": d["id"], "videoUrl": d["videoUrl"], "ImgSrc": AVATAR % d["uid"], "UserName": d["username"],
-                 "Userid": d["uid"], "score": str(d["score"]), "agreeCount": str(d["likes"]),
-                 "CreateDate": stamp(d["t"])} for d in ds[(page - 1) * per:page * per]]}
+                 "Userid": d["uid"], "score": str(d["score"]), "agreeCount": str(d["likes"])}
+                for d in ds[(page - 1) * per:page * per]]}
         if p == "60002":
             dub = s.items.get(g("backId", ""))
             if not dub or dub["type"] != 3:
@@ -324,8 +315,8 @@ class Service:
         l = lambda d: self.s.lessons.get(d["voaid"], {})
         return {"count": len(ds), "data": [
             {"id": d["id"], "TopicId": d["voaid"], "videoUrl": d["videoUrl"], "agreeCount": str(d["likes"]),
-             "CreateDate": stamp(d["t"]), "Title": l(d).get("title", ""), "Title_cn": l(d).get("titleCn", ""),
-             "score": str(d["score"])} for d in ds]}
+             "CreateDate": stamp(d["t"]), "Title": l(d).get("title", ""), "Title_cn": l(d).get("titleCn", "")}
+            for d in ds]}
 
     def delete(self, req, g):
         with self.s.lock:
@@ -340,7 +331,7 @@ class Service:
     def eval(self, req, g):
         fields, files = multipart(req["body"], req["ctype"])
         f = files.get("file")
-        samples = wav_samples(f[1]) if f else None
+        samples = wav_samples(f) if f else None
         if samples is None:
             return {"result": "0", "message": "no WAV file in the 'file' part" if f else "no 'file' part"}
         sentence = fields.get("sentence", "")
@@ -350,7 +341,7 @@ class Service:
             n = len(self.s.recs) + 1
             name = "r%d_%s_%s.wav" % (n, safe(fields.get("newsId", "")), safe(fields.get("paraId", "")))
             url = "speech/%s/%s" % (safe(fields.get("userId", "")), name)
-            self.s.files[name] = f[1]
+            self.s.files[name] = f
             self.s.recs.append({"uid": fields.get("userId", ""), "newsId": fields.get("newsId", ""),
                                 "paraid": fields.get("paraId", ""), "idIndex": fields.get("IdIndex", ""),
                                 "url": url, "score": str(total), "type": fields.get("type", ""), "t": time.time()})
@@ -373,7 +364,7 @@ class Service:
     def check_group(self, req, g):
         with self.s.lock:
             st = self.s.groups.get(g("groupid", ""), {}).get(g("uid", ""), "-1")
-        return {"result": "success", "groupinfo": {"groupid": g("groupid", ""), "uid": g("uid", ""), "status": st}}
+        return {"result": "success", "groupinfo": {"status": st}}
 
     def add_group(self, req, g):
         if not g("uid") or not g("groupid") or not g("reason", "").strip():
@@ -520,8 +511,7 @@ class Handler(BaseHTTPRequestHandler):
     service = ca = None
 
     def log_message(self, fmt, *args):
-        if not QUIET:
-            sys.stderr.write(("[tls %s] " % self.tls_host if self.tls_host else "") + fmt % args + "\n")
+        sys.stderr.write(("[tls %s] " % self.tls_host if self.tls_host else "") + fmt % args + "\n")
 
     def do_CONNECT(self):
         host = self.path.rsplit(":", 1)[0].strip("[]")
@@ -556,21 +546,9 @@ class Handler(BaseHTTPRequestHandler):
     def serve(self):
         u = urlsplit(self.path)
         host = u.hostname if u.scheme else (self.tls_host or (self.headers.get("Host") or "").split(":")[0])
-        body = b""
-        if "chunked" in (self.headers.get("Transfer-Encoding") or "").lower():
-            while True:
-                n = int(self.rfile.readline().split(b";")[0].strip() or b"0", 16)
-                body += self.rfile.read(n) if n else b""
-                self.rfile.readline()
-                if not n:
-                    break
-        elif self.headers.get("Content-Length"):
-            body = self.rfile.read(int(self.headers["Content-Length"]))
+        body = self.rfile.read(int(self.headers.get("Content-Length") or 0))
         ctype = self.headers.get("Content-Type") or ""
-        qs = u.query
-        if ctype.lower().startswith("application/x-www-form-urlencoded"):
-            qs += "&" + body.decode("utf-8", "replace")
-        q = {k: v[0] for k, v in parse_qs(qs, keep_blank_values=True, encoding="utf-8", errors="replace").items()}
+        q = {k: v[0] for k, v in parse_qs(u.query, keep_blank_values=True, encoding="utf-8", errors="replace").items()}
         try:
             status, typ, data = self.service.handle({"host": host or "", "path": u.path or "/", "q": q,
                                                      "body": body, "ctype": ctype})
@@ -582,10 +560,9 @@ class Handler(BaseHTTPRequestHandler):
         if self.close_connection:
             self.send_header("Connection", "close")
         self.end_headers()
-        if self.command != "HEAD":
-            self.wfile.write(data)
+        self.wfile.write(data)
 
-    do_GET = do_POST = do_HEAD = do_PUT = do_DELETE = serve
+    do_GET = do_POST = serve
 
 
 class Server(ThreadingHTTPServer):
@@ -597,25 +574,16 @@ class Server(ThreadingHTTPServer):
             super().handle_error(request, client_address)
 
 
-QUIET = False
-
-
 def main(argv):
-    global QUIET
-    opts, args, it = {"--app-version": "1.0.0.0", "--ca-dir": os.path.join(tempfile.gettempdir(), "stub-server-ca"),
-                      "--content": os.path.join(HERE, "content.json")}, [], iter(argv)
+    opts, args, it = {"--app-version": "1.0.0.0", "--ca-dir": os.path.join(tempfile.gettempdir(), "stub-server-ca")}, [], iter(argv)
     for a in it:
-        if a == "--quiet":
-            QUIET = True
-        elif a in opts:
+        if a in opts:
             opts[a] = next(it)
-        elif "=" in a and a.split("=", 1)[0] in opts:
-            opts[a.split("=", 1)[0]] = a.split("=", 1)[1]
         else:
             args.append(a)
     if len(args) != 1 or not args[0].isdigit():
         sys.exit(__doc__)
-    with open(opts["--content"], encoding="utf-8") as f:
+    with open(os.path.join(HERE, "content.json"), encoding="utf-8") as f:
         content = json.load(f)
     Handler.service = Service(State(content), opts["--app-version"])
     Handler.ca = CA(opts["--ca-dir"])

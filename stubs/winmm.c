@@ -207,11 +207,6 @@ int mciSendString(const char *cmd, char *ret, int retLen, void *hwnd)
         n = strlen(p);
         while (n > 0 && isspace((unsigned char)p[n - 1]))
             n--;
-        if (n >= 2 && p[0] == '"' && p[n - 1] == '"')
-        {
-            p++;
-            n -= 2;
-        }
         if (n == 0 || n >= sizeof path)
             return MCIERR_FILE_NOT_SAVED;
         memcpy(path, p, n);

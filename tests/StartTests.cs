@@ -23,6 +23,8 @@ namespace NewConcept.Tests
             Assert.Contains((string)Db("SELECT title FROM voa WHERE voaId=205001"), Lessons()[0]);
             Assert.Equal("1/3", Get<Label>("label4").Text);
             Assert.Equal("登录", Get<Button>("button9").Text);
+            Pump(1000);
+            Assert.Empty(Boxes); // the update check finds no newer version and says nothing
             Form.Dispose();
 
             Db("INSERT INTO userLogin VALUES ('xiaoming', '123456')");
@@ -31,6 +33,8 @@ namespace NewConcept.Tests
             Assert.True(Get<Label>("label20").Visible);
             Assert.Equal("退出登录", Get<Button>("button9").Text);
             Assert.Equal("success", login.status);
+            Assert.Equal("http://avatar.example/uc_server/avatar/928.jpg", Get<PictureBox>("pictureBox2").ImageLocation);
+            Assert.Equal(64, Get<PictureBox>("pictureBox2").Image.Width);
         }
 
         [Fact]
@@ -75,20 +79,6 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J2_EmptyFieldsSendNothing()
-        {
-            Open();
-            Dialogs[typeof(login)] = f =>
-            {
-                Click(Get<Control>(f, "button1"));
-                Click(Get<Control>(f, "button2"));
-            };
-            Click("button9");
-            Assert.Equal(new[] { "用户名和密码不能为空！" }, Boxes);
-            Assert.Equal("", login.status);
-        }
-
-        [Fact]
         public void J3_MemberInfo()
         {
             Open();
@@ -97,14 +87,17 @@ namespace NewConcept.Tests
 
             LogIn("xiaoming", "123456");
             string shown = null;
+            System.Drawing.Image avatar = null;
             Dialogs[typeof(vipinfo)] = f =>
             {
                 shown = string.Join("|", f.Controls.OfType<Label>().Select(l => l.Text));
+                avatar = Get<PictureBox>(f, "pictureBox1").Image;
                 f.Close();
             };
             Click("label46");
             Assert.Contains("xiaoming", shown);
             Assert.Contains("普通用户", shown);
+            Assert.Equal(64, avatar.Width);
         }
 
         [Fact]
@@ -160,15 +153,29 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J23_MinimiseAndKeys()
+        public void J23_WindowDragMinimiseCloseAndKeys()
         {
             Open();
+            System.Drawing.Point at = Form.Location;
+            foreach (string step in new[] { "OnMouseDown", "OnMouseMove", "OnMouseUp" })
+            {
+                int moved = step == "OnMouseDown" ? 0 : 30;
+                typeof(Control).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(Get<Panel>("panel12"), new object[] { new MouseEventArgs(MouseButtons.Left, 1, 10 + moved, 10 + moved, 0) });
+            }
+            Assert.Equal(new System.Drawing.Point(at.X + 30, at.Y + 30), Form.Location);
             MethodInfo keys = typeof(newconcept).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance);
             Message msg = new Message();
             Assert.True((bool)keys.Invoke(Form, new object[] { msg, Keys.Shift | Keys.F1 }));
             Assert.Equal(new[] { "还没登录，请先登录" }, Boxes);
             Click("label92");
             Assert.True(Until(() => Form.WindowState == FormWindowState.Minimized, 3000));
+            Click("label1");
+            Assert.True(Until(() => Form.IsDisposed, 3000));
+
+            Open();
+            Click("button1");
+            Assert.True(Until(() => Form.IsDisposed, 3000));
         }
     }
 }
