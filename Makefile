@@ -37,7 +37,7 @@ define WITH_SERVICES
 endef
 
 test: build
-	$(call WITH_SERVICES,own,cd $(TESTS) && mono xunit.console.exe NewConcept.Tests.dll -parallel none -noshadow $(TESTARGS))
+	$(call WITH_SERVICES,own,cd $(TESTS) && mono xunit.console.exe NewConcept.Tests.dll -parallel none -noshadow -appdomains denied $(TESTARGS))
 
 run: build
 	$(call WITH_SERVICES,,cd $(APP) && mono NewConcept.exe)
