@@ -285,7 +285,7 @@ namespace NewConcept
 
         void showVideo(string voaID, string descCn)
         {
-
+            pictureBox18_Click_1(null, null);
             panel1.Show();
             Console.WriteLine(voaID);
 

@@ -107,8 +107,8 @@ namespace NewConcept
             {
 
                 axWindowsMediaPlayer1.Ctlcontrols.pause();
-                this.time.Close();
-                this.time.Dispose();
+                ((System.Timers.Timer)sender).Close();
+                ((System.Timers.Timer)sender).Dispose();
                 label13.Image = Image.FromFile(Application.StartupPath + "/image/yuyin.png");
                 label13.Tag = "录音";
 
@@ -350,8 +350,8 @@ namespace NewConcept
                 }
                 else
                 {
-                    this.time.Close();
-                    this.time.Dispose();
+                    ((System.Timers.Timer)sender).Close();
+                    ((System.Timers.Timer)sender).Dispose();
                 }
             }
             catch (Exception ee)

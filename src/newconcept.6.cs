@@ -380,6 +380,7 @@ namespace NewConcept
                     panel9.Hide();
                     panel7.Hide();
                     panel8.Hide();
+                    pictureBox18_Click_1(null, null);
                     panel1.Show();
                     label8.Text = title;
                     dubID = voaID;
@@ -502,6 +503,7 @@ namespace NewConcept
                     panel9.Hide();
                     panel7.Hide();
                     panel8.Hide();
+                    pictureBox18_Click_1(null, null);
                     panel1.Show();
                     dubID = voaID;
                     List<double> aa = new System.Collections.Generic.List<double>(Array.ConvertAll<string, double>(start.Split(','), (s) => double.Parse(s)));
@@ -723,6 +725,7 @@ namespace NewConcept
                     panel9.Hide();
                     panel7.Hide();
                     panel8.Hide();
+                    pictureBox18_Click_1(null, null);
                     panel1.Show();
                     label8.Text = descCn;
                     string voa = voaID.Substring(0, 3);
@@ -800,8 +803,8 @@ namespace NewConcept
                 {
                     //播放完毕
                     i = 1;
-                    time.Close();
-                    time.Dispose();
+                    ((System.Timers.Timer)sender).Close();
+                    ((System.Timers.Timer)sender).Dispose();
                 }
             }
             catch (Exception e1)

@@ -25,12 +25,13 @@ namespace NewConcept.Tests
             Assert.True(Until(() => Db("SELECT count(*) FROM voaText WHERE voaId=205001").ToString() == "3"));
         }
 
-        /// <summary>Records the current sentence (label13 once the sentences are loaded) and waits for its score.</summary>
-        string Dub()
+        /// <summary>Records the current sentence (label13 once the sentences are loaded), does what is given during the countdown, and waits for its score.</summary>
+        string Dub(Action during = null)
         {
             Label countdown = Get<Label>("label16");
             countdown.Text = "";
             Click("label13");
+            during?.Invoke();
             Assert.True(Until(() => countdown.Text.EndsWith("分"), 20000));
             return countdown.Text;
         }
@@ -44,6 +45,8 @@ namespace NewConcept.Tests
             Form.Dispose();
 
             OpenLesson();
+            string records = "http://ai.learning.example/management/getVoaTestRecord.jsp?userId=928&newsid=205001";
+            int scored = (int)JObject.Parse(Web(records))["size"];
             Click("label13");
             Assert.Equal("Hello, I am Tom.", Get<Label>("label8").Text);
             Mic(0);
@@ -52,7 +55,7 @@ namespace NewConcept.Tests
             Mic(3000);
             Assert.Equal("70分", Dub());
             Click("label12");
-            Assert.Equal("70分", Dub());
+            Assert.Equal("70分", Dub(() => Click("label18")));
 
             AxWMPLib.AxWindowsMediaPlayer player = Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer2");
             Click("label17");
@@ -68,14 +71,18 @@ namespace NewConcept.Tests
             Click("label11");
             Assert.Equal("前边没有数据了!", Boxes.Last());
 
-            // a second lesson, sentence 1 recorded twice: preview, publish and draft hold only it
-            Click("pictureBox18");
-            Click(Get<TableLayoutPanel>("tableLayoutPanel1").Controls.OfType<Label>().ElementAt(1));
+            // a second lesson from 配音秀, sentence 1 recorded twice, the second time as a preview ends:
+            // preview, publish and draft hold only it
+            Click("label7");
+            Click(Get<TableLayoutPanel>("tableLayoutPanel2").Controls.OfType<Label>().First());
             Assert.True(Until(() => Db("SELECT count(*) FROM voaText WHERE voaId=205002").ToString() == "4"));
+            Assert.False(Get<Label>("label16").Visible);
             Click("label13");
+            Assert.Equal("录音", Get<Label>("label13").Tag);
             Mic(0);
             Dub();
-            Assert.Equal("0分", Dub());
+            Click("label18");
+            Assert.Equal("0分", Dub(() => player.Ctlcontrols.currentPosition = player.currentMedia.duration));
             Click("label18");
             Assert.Equal("准确度：0%", Get<Label>("label21").Text);
             Assert.Equal("完整度：25%", Get<Label>("label22").Text);
@@ -85,6 +92,16 @@ namespace NewConcept.Tests
             Assert.Equal("0", (string)dub["score"]);
             Click("label25");
             Assert.Equal("1|0.5", Db("SELECT num || '|' || start FROM draft_box WHERE voa_id=205002"));
+
+            // a downloaded lesson from 我的配音 starts its own dub; 205001 was scored once per recording
+            File.WriteAllBytes(Path.Combine(Dir, "save", "205003.mp4"), new byte[] { 1 });
+            Db("UPDATE voa SET download=1 WHERE voaId=205003");
+            Click("button6");
+            Click("label53");
+            Click(Get<TableLayoutPanel>("tableLayoutPanel3").Controls.OfType<Label>().Single());
+            Click("label13");
+            Assert.Equal(Db("SELECT sentence FROM voaText WHERE voaId=205003 AND paraId=1"), Get<Label>("label8").Text);
+            Assert.Equal(scored + 3, (int)JObject.Parse(Web(records))["size"]);
         }
 
         [Fact]
