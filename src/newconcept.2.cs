@@ -332,6 +332,7 @@ namespace NewConcept
             streamWeb.Dispose();
             streamLocal.Close();
             streamLocal.Dispose();
+            response.Close();
         }
 
         private void button1_Click(object sender, EventArgs e)
@@ -350,7 +351,7 @@ namespace NewConcept
             if (login.status.Equals("success"))
             {
                 List<string> updateSQL = new List<string>();
-                string query = "select is_collect from voa where voa_id=@voaId";
+                string query = "select is_collect from voa where voaId=@voaId";
                 DataTable dt =
                     sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, query,
                         new SQLiteParameter[] { new SQLiteParameter("@voaId", voa_id2) });
@@ -361,7 +362,7 @@ namespace NewConcept
                 // and any other value is treated as already saved.
                 if (dt.Rows[0][0].ToString() == "0")
                 {
-                    string query2 = "update voa set is_collect=1 where voa_id=@voaId";
+                    string query2 = "update voa set is_collect=1 where voaId=@voaId";
                     result = sqlitehelper.ExecuteNonQuery(sqlitehelper.connStr, CommandType.Text, query2,
                         new SQLiteParameter[] { new SQLiteParameter("@voaId", voa_id2) });
                     // result is the number of updated rows; 0 means no row matched voa_id2.
@@ -416,8 +417,7 @@ namespace NewConcept
 
                         if (vip.Equals("1"))
                         {
-                            // For members, a failed avatar load is caught and the login still
-                            // completes.
+                            // A failed avatar load is caught and the login still completes.
                             try
                             {
                                 pictureBox2.Load(url);
@@ -430,7 +430,14 @@ namespace NewConcept
                         }
                         else
                         {
-                            pictureBox2.Load(url);
+                            try
+                            {
+                                pictureBox2.Load(url);
+                            }
+                            catch
+                            {
+                                Console.Write("pass");
+                            }
                         }
 
                         label20.Visible = true;

@@ -38,6 +38,7 @@ namespace NewConcept
             
             tableLayoutPanel18.Controls.Clear();
             fillCount = num;
+            tableLayoutPanel18.CellPaint -= tableLayoutPanel18_CellPaint;
             tableLayoutPanel18.CellPaint += tableLayoutPanel18_CellPaint;
             System.Console.WriteLine("num---"+num);
             for (int i = 0; i < num; i++)
@@ -113,7 +114,7 @@ namespace NewConcept
                     else
                     {
                         label64.Text = comJo["data"][0]["backList"][0]["agreeCount"].ToString();
-                        int comCount = (int)comJo["Counts"];
+                        int comCount = comJo["data"].Count();
                         Console.WriteLine(comJo);
                         Console.WriteLine((int)comJo["Counts"]);
                         for (int j = 0; j < comCount; j++)
@@ -144,6 +145,7 @@ namespace NewConcept
                     string jsonAgree = sqlitehelper.ToJson(dtAgree, "data");
                     JObject selectAgr = HttpUtils.str_to_json(jsonAgree);
                     int agreeCount = (int)selectAgr["data"][0]["num"];
+                    if (pictureBox7.Image != null) pictureBox7.Image.Dispose();
                     if (agreeCount == 0)
                     {
                         pictureBox7.Image = Image.FromFile(Application.StartupPath + "/image/agree_no.png");
@@ -217,7 +219,7 @@ namespace NewConcept
                    else
                    {
                        label64.Text = comJo["data"][0]["backList"][0]["agreeCount"].ToString();
-                       int comCount = (int)comJo["Counts"];
+                       int comCount = comJo["data"].Count();
                        Console.WriteLine(comJo);
                        Console.WriteLine((int)comJo["Counts"]);
                        for (int j = 0; j < comCount; j++)
@@ -248,6 +250,7 @@ namespace NewConcept
                    string jsonAgree = sqlitehelper.ToJson(dtAgree, "data");
                    JObject selectAgr = HttpUtils.str_to_json(jsonAgree);
                    int agreeCount = (int)selectAgr["data"][0]["num"];
+                   if (pictureBox7.Image != null) pictureBox7.Image.Dispose();
                    if (agreeCount == 0)
                    {
                        pictureBox7.Image = Image.FromFile(Application.StartupPath + "/image/agree_no.png");

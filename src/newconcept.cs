@@ -467,7 +467,7 @@ namespace NewConcept
 
         public newconcept()
         {
-            AutoUpdater.Start("http://speech.example/data/newconcept/PrimaryEnglish.xml", (Assembly)null);
+            AutoUpdater.Start("https://speech.example/data/newconcept/PrimaryEnglish.xml", (Assembly)null);
             InitializeComponent();
         }
         #endregion
@@ -562,7 +562,14 @@ namespace NewConcept
                     }
                     else
                     {
-                        pictureBox2.Load(url);
+                        try
+                        {
+                            pictureBox2.Load(url);
+                        }
+                        catch
+                        {
+                            Console.Write("pass");
+                        }
                     }
                     #endregion
                     label20.Visible = true;
@@ -800,9 +807,9 @@ namespace NewConcept
             webRequest.Timeout = timeOut;
             webRequest.ContentType = "multipart/form-data; boundary=" + boundary;
             //写入文件
-            string fileName=filePath.Substring(filePath.LastIndexOf("/") + 1);
+            string fileName=filePath.Substring(filePath.LastIndexOfAny(new[] { '/', '\\' }) + 1);
             string filePartHeader =
-                "Content-Disposition: form-data; name=\"{0}\"; filename=" + fileName + "\r\n"
+                "Content-Disposition: form-data; name=\"{0}\"; filename=\"" + fileName + "\"\r\n"
                 + "Content-Type: application/octet-stream\r\n\r\n";
             var header = string.Format(filePartHeader, fileKeyName, filePath);
             var headerbytes = Encoding.UTF8.GetBytes(header);
@@ -817,6 +824,7 @@ namespace NewConcept
             {
                 memStream.Write(buffer, 0, bytesRead);
             }
+            fileStream.Close();
 
             //写入字符串的Key
             var stringKeyHeader = "--" + boundary +

@@ -159,8 +159,8 @@ def score(sentence, samples):
 
 
 def multipart(body, ctype):
-    """Fields and files of a multipart body as the program's HttpPostData writes it: the file
-    part's filename unquoted and no CRLF between the file's bytes and the next boundary."""
+    """Fields and files of a multipart body as the program's HttpPostData writes it: no CRLF
+    between the file's bytes and the next boundary."""
     m = re.search(r'boundary="?([^";]+)"?', ctype or "")
     fields, files = {}, {}
     if not m:

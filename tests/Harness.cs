@@ -33,6 +33,8 @@ namespace NewConcept.Tests
             login.uid = "";
             login.username = "";
             login.vipstatus = "0";
+            Net.Seen.Clear();
+            Net.AvatarDown = false;
             File.Copy(Path.Combine(Dir, "newconcept.template.db"), Path.Combine(Dir, "newconcept.db"), true);
             foreach (string d in new[] { "audio", "save" })
             {
@@ -165,6 +167,28 @@ namespace NewConcept.Tests
         public static object Db(string sql)
         {
             return sqlitehelper.GetDataTable(sqlitehelper.connStr, System.Data.CommandType.Text, sql).Rows.Cast<System.Data.DataRow>().Select(r => r[0]).FirstOrDefault();
+        }
+
+        /// <summary>Requests to the avatar and update hosts pass through here: each is noted, and avatars fail while AvatarDown is set.</summary>
+        public class Net : IWebRequestCreate
+        {
+            public static readonly List<string> Seen = new List<string>();
+            public static bool AvatarDown;
+
+            static Net()
+            {
+                foreach (string prefix in new[] { "http://avatar.example/", "http://speech.example/", "https://speech.example/" })
+                {
+                    WebRequest.RegisterPrefix(prefix, new Net());
+                }
+            }
+
+            public WebRequest Create(Uri uri)
+            {
+                lock (Seen) Seen.Add(uri.AbsoluteUri);
+                if (AvatarDown && uri.Host == "avatar.example") throw new WebException("unreachable");
+                return WebRequest.CreateDefault(uri);
+            }
         }
 
         public void Dispose()

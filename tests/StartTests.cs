@@ -23,6 +23,7 @@ namespace NewConcept.Tests
             Assert.Contains((string)Db("SELECT title FROM voa WHERE voaId=205001"), Lessons()[0]);
             Assert.Equal("1/3", Get<Label>("label4").Text);
             Assert.Equal("登录", Get<Button>("button9").Text);
+            Assert.True(Until(() => { lock (Net.Seen) return Net.Seen.Contains("https://speech.example/data/newconcept/PrimaryEnglish.xml"); }, 5000));
             Pump(1000);
             Assert.Empty(Boxes); // the update check finds no newer version and says nothing
             Form.Dispose();
@@ -35,6 +36,13 @@ namespace NewConcept.Tests
             Assert.Equal("success", login.status);
             Assert.Equal("http://avatar.example/uc_server/avatar/928.jpg", Get<PictureBox>("pictureBox2").ImageLocation);
             Assert.Equal(64, Get<PictureBox>("pictureBox2").Image.Width);
+            Form.Dispose();
+
+            // an unreachable avatar does not stop the login
+            Net.AvatarDown = true;
+            Open();
+            Assert.Equal("xiaoming", Get<Label>("label20").Text);
+            Assert.Equal("退出登录", Get<Button>("button9").Text);
         }
 
         [Fact]
@@ -76,6 +84,11 @@ namespace NewConcept.Tests
             Answers.Enqueue(DialogResult.Cancel);
             Click(Get<TableLayoutPanel>("tableLayoutPanel1").Controls.OfType<Label>().ElementAt(3));
             Assert.Equal("体验结束，请充值VIP", Boxes.Last());
+
+            Net.AvatarDown = true;
+            LogIn("xiaohong", "654321");
+            Assert.Equal("xiaohong", Get<Label>("label20").Text);
+            Assert.Equal("退出登录", Get<Button>("button9").Text);
         }
 
         [Fact]
