@@ -82,6 +82,9 @@ namespace NewConcept
             countDown = (decimal)end - (decimal)start;
             Console.WriteLine("countDown---" + countDown.ToString());
             time = new System.Timers.Timer();
+            // SynchronizingObject makes Elapsed run on the form's thread: stopVideo changes
+            // labels, the player and can show a MessageBox.
+            time.SynchronizingObject = this;
             time.Start();
             time.Interval = 100;
             time.Elapsed += new System.Timers.ElapsedEventHandler(stopVideo);
@@ -116,6 +119,10 @@ namespace NewConcept
                 // uploads the file whose path stopRecording writes into this.audio.
                 stopRecording();
                 Newtonsoft.Json.Linq.JObject jo = this.Speech_Evaluation();
+                if (jo == null)
+                {
+                    return;
+                }
                 // The service's total_score is scaled by 20 into a percentage-style score, e.g.
                 // 3.7 becomes 74; Convert.ToInt32 rounds to the nearest integer, with ties going
                 // to the even one.
@@ -177,14 +184,22 @@ namespace NewConcept
             data.Add("IdIndex", idIndex);
 
             Console.WriteLine("录音文件" + filename);
-            string res = HttpPostData(url, timeout, "file", filename, data);
+            string res = "";
+            try
+            {
+                res = HttpPostData(url, timeout, "file", filename, data);
+            }
+            catch (System.Net.WebException ex)
+            {
+                Console.WriteLine(ex);
+            }
 
             Newtonsoft.Json.Linq.JObject jsonStr = common.HttpUtils.str_to_json(res);
 
             Console.WriteLine("评测返回内容" + jsonStr);
 
-            // On a parse failure the warning is shown and null is returned; the Retry/Cancel
-            // choice is not read.
+            // When the request fails or the reply does not parse, the warning is shown and null
+            // is returned; the Retry/Cancel choice is not read.
             if (jsonStr == null)
             {
                 MessageBox.Show("加载错误，请稍后！", "系统消息", MessageBoxButtons.RetryCancel, MessageBoxIcon.Warning);
@@ -201,17 +216,16 @@ namespace NewConcept
             Console.WriteLine("开始录音");
 
 
-            //录音比特率128，样本频率8000，通道2，格式tag pcm采集录音
-            mciReplacement("set wave bitpersample 128");
-            mciReplacement("set wave samplespersec 8000");
-            mciReplacement("set wave channels 2");
-            mciReplacement("set wave format tag pcm");
-
             // Closes any alias left open from an earlier recording so the new "movie" alias can be
             // opened.
             mciReplacement("close movie");
             //以新的WAVEAudio类型打开并命名为movie
             mciReplacement("open new type WAVEAudio alias movie");
+            //录音比特率16，样本频率8000，通道2，格式tag pcm采集录音
+            mciReplacement("set movie bitspersample 16");
+            mciReplacement("set movie samplespersec 8000");
+            mciReplacement("set movie channels 2");
+            mciReplacement("set movie format tag pcm");
             //开始录音
             mciReplacement("record movie");
         }
@@ -259,19 +273,46 @@ namespace NewConcept
                 axWindowsMediaPlayer1.Ctlcontrols.currentPosition = start;
 
                 axWindowsMediaPlayer1.Ctlcontrols.play();
-                // Polls the position until playback passes end, then pauses so only the selected
-                // sentence is heard.
-                while (true)
-                {
-                    if (axWindowsMediaPlayer1.Ctlcontrols.currentPosition > end)
-                    {
-                        axWindowsMediaPlayer1.Ctlcontrols.pause();
-                        break;
-                    }
-                }
+                // Pauses once playback passes end, so only the selected sentence is heard.
+                pauseAtEnd(axWindowsMediaPlayer1, end, null);
                 Console.WriteLine("start--" + start.ToString());
                 Console.WriteLine("end--" + end.ToString());
             }
+        }
+
+        /// <summary>
+        /// Pauses the player once its position passes end, then runs done. A form timer checks
+        /// every 50 ms, so the window keeps working meanwhile; a position that stays put for two
+        /// seconds (the medium ended before end, or never started) ends the wait too. A new wait
+        /// ends the one before it.
+        /// </summary>
+        private void pauseAtEnd(AxWMPLib.AxWindowsMediaPlayer player, double end, Action done)
+        {
+            if (waitEnd != null)
+            {
+                waitEnd.Dispose();
+                waitDone?.Invoke();
+            }
+            System.Windows.Forms.Timer wait = new System.Windows.Forms.Timer();
+            waitEnd = wait;
+            waitDone = done;
+            double last = -1;
+            int still = 0;
+            wait.Interval = 50;
+            wait.Tick += (sender, e) =>
+            {
+                double position = player.Ctlcontrols.currentPosition;
+                still = position == last ? still + 1 : 0;
+                last = position;
+                if (position > end || still >= 40)
+                {
+                    wait.Dispose();
+                    waitEnd = null;
+                    player.Ctlcontrols.pause();
+                    done?.Invoke();
+                }
+            };
+            wait.Start();
         }
 
         private void label18_Click(object sender, EventArgs e)
@@ -309,9 +350,16 @@ namespace NewConcept
             string midURL = newsID.Substring(0, 3);
             axWindowsMediaPlayer1.URL = "http://static.langlab.example/video/voa/" + midURL + "/" + newsID + ".mp4";
             axWindowsMediaPlayer1.Ctlcontrols.play();
-            // Restarts the sentence counter that playLocalAudio uses to pick the next recording.
+            // Restarts the sentence counter that playLocalAudio uses to pick the next recording,
+            // after stopping an earlier preview that still uses it.
             i = 1;
+            if (timePlay != null)
+            {
+                timePlay.Close();
+            }
             time = new System.Timers.Timer();
+            timePlay = time;
+            time.SynchronizingObject = this;
             time.Start();
             time.Interval = 100;
             time.Elapsed += new System.Timers.ElapsedEventHandler(playLocalAudio);
@@ -592,7 +640,7 @@ namespace NewConcept
             // pending state without checking again.
             if (textBox1.Text.Trim().Length != 0)
             {
-                string checkUrl = "https://ai.langlab.example/nlp/addgroup/?uid=" + uid + "&groupid=" + groupid + "&reason=" + reason + "&groupuname=" + name + "&groupuimage=" + imgsrc;
+                string checkUrl = "https://ai.langlab.example/nlp/addgroup/?uid=" + uid + "&groupid=" + groupid + "&reason=" + System.Web.HttpUtility.UrlEncode(reason) + "&groupuname=" + name + "&groupuimage=" + imgsrc;
                 Newtonsoft.Json.Linq.JObject jo = common.HttpUtils.str_to_json(common.HttpUtils.Get(checkUrl, System.Text.Encoding.GetEncoding("utf-8")));//发送GET请求
                 if (jo["result"].ToString() == "success")
                 {
@@ -926,6 +974,7 @@ namespace NewConcept
                 // width.
                 e.Graphics.DrawRectangle(p, 0, nexty, 900, startY);//绘制矩形边框
             }
+            p.Dispose();
         }
 
         private void tableLayoutPanel14_CellPaint(object sender, TableLayoutCellPaintEventArgs e)
@@ -941,6 +990,7 @@ namespace NewConcept
                 int nexty = 52 * (i + 1);
                 e.Graphics.DrawRectangle(p, 0, nexty, 900, startY);//绘制矩形边框
             }
+            p.Dispose();
         }
 
         private void tableLayoutPanel5_CellPaint(object sender, TableLayoutCellPaintEventArgs e)
@@ -956,6 +1006,7 @@ namespace NewConcept
                 int nexty = 52 * (i + 1);
                 e.Graphics.DrawRectangle(p, 0, nexty, 900, startY);//绘制矩形边框
             }
+            p.Dispose();
         }
 
         private void tableLayoutPanel6_CellPaint(object sender, TableLayoutCellPaintEventArgs e)
@@ -973,6 +1024,7 @@ namespace NewConcept
                 int nexty = 37 * (i + 1);
                 e.Graphics.DrawRectangle(p, 0, nexty, 900, startY);//绘制矩形边框
             }
+            p.Dispose();
         }
 
 

@@ -35,6 +35,7 @@ namespace NewConcept
             int nums = data.Rows.Count;
             fillCount = nums;
             tableLayoutPanel14.Controls.Clear();
+            tableLayoutPanel14.CellPaint -= new TableLayoutCellPaintEventHandler(tableLayoutPanel14_CellPaint);
             tableLayoutPanel14.CellPaint += new TableLayoutCellPaintEventHandler(tableLayoutPanel14_CellPaint);
             for (int i = 0; i < nums; i++)
             {
@@ -283,6 +284,7 @@ namespace NewConcept
                 String newJson = sqlitehelper.ToJson(data, "data");
                 JObject jooj = HttpUtils.str_to_json(newJson);
                 int num = (int)jooj["data"][0]["num"];
+                if (label43.Image != null) label43.Image.Dispose();
                 if (num == 0)
                 {
                     label43.Name = "收藏";
@@ -334,6 +336,7 @@ namespace NewConcept
                 String newJson = sqlitehelper.ToJson(data, "data");
                 JObject jooj = HttpUtils.str_to_json(newJson);
                 int num = (int)jooj["data"][0]["num"];
+                if (label43.Image != null) label43.Image.Dispose();
                 if (num == 0)
                 {
                     label43.Name = "收藏";
@@ -393,6 +396,11 @@ namespace NewConcept
 
         private void label32_Click_1(object sender, EventArgs e)
         {
+            // Autoplay stops with the cards it turns.
+            if (label44_0.Name == "label44_1")
+            {
+                label44_0_Click(sender, e);
+            }
             this.panel9.Hide();
         }
         /// <summary>
@@ -441,14 +449,14 @@ namespace NewConcept
                     File.Delete(file);
                 }
                 
-                mciReplacement("set wave bitpersample 128");
-                mciReplacement("set wave samplespersec 8000");
-                mciReplacement("set wave channels 2");
-                mciReplacement("set wave format tag pcm");
                 // The "movie" alias is closed before it is opened again, so a recording left open
                 // earlier does not block the new one.
                 mciReplacement("close movie");
                 mciReplacement("open new type WAVEAudio alias movie");
+                mciReplacement("set movie bitspersample 16");
+                mciReplacement("set movie samplespersec 8000");
+                mciReplacement("set movie channels 2");
+                mciReplacement("set movie format tag pcm");
                 mciReplacement("record movie");
                
                
@@ -480,6 +488,8 @@ namespace NewConcept
                 if (str.Length != 0)
                 {
                     JObject joo = Speech_Evaluation2();
+                    if (joo != null)
+                    {
                     label42.Show();
 
                     // The score text is cut to one decimal place before scaling by 20, so "4.37"
@@ -541,6 +551,7 @@ namespace NewConcept
                             tableLayoutPanel15.Controls.Add(labelWord[i]);
                             this.label83.Show();
                         }
+                    }
 
                     }
                     else
@@ -594,11 +605,20 @@ namespace NewConcept
             Console.WriteLine("录音文件" + file);
             // The recording is sent under the form field "file", with the dictionary entries as
             // the other fields.
-            string payResult = HttpPostData(url, timeout, "file", file, parameters);
+            string payResult = "";
+            try
+            {
+                payResult = HttpPostData(url, timeout, "file", file, parameters);
+            }
+            catch (System.Net.WebException ex)
+            {
+                Console.WriteLine(ex);
+            }
             JObject stu = HttpUtils.str_to_json(payResult);
             Console.WriteLine("评测返回内容" + stu);
 
-            // Both branches return stu, so after the message a null still goes back to the caller.
+            // Both branches return stu: after the message (the request failed or the reply does
+            // not parse) null goes back, and the caller shows no score.
             if (stu == null)
             {
                 MessageBox.Show("加载错误，请稍后！", "系统消息", MessageBoxButtons.RetryCancel, MessageBoxIcon.Warning);

@@ -135,6 +135,11 @@ namespace NewConcept
 
 
         private System.Timers.Timer time;
+        //预览、草稿回放的计时器
+        private System.Timers.Timer timePlay;
+        //等待播放到句末的计时器（pauseAtEnd）
+        private System.Windows.Forms.Timer waitEnd;
+        private Action waitDone;
         double startCountDown;
         double endCountDown;
         decimal countDown;

@@ -141,11 +141,11 @@ int mciSendString(const char *cmd, char *ret, int retLen, void *hwnd)
         return MCIERR_UNRECOGNIZED_COMMAND;
     nextWord(&p, verb, sizeof verb);
 
-    /* set wave bitpersample|samplespersec|channels|format tag ... : accepted */
+    /* set <alias> bitspersample|samplespersec|channels|format tag ... : accepted once opened */
     if (strcmp(verb, "set") == 0)
     {
         nextWord(&p, word, sizeof word);
-        return strcmp(word, "wave") == 0 ? 0 : MCIERR_INVALID_DEVICE_NAME;
+        return isOpen(word) ? 0 : MCIERR_INVALID_DEVICE_NAME;
     }
 
     /* open new type WAVEAudio alias <alias> */

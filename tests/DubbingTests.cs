@@ -30,9 +30,14 @@ namespace NewConcept.Tests
         {
             Label countdown = Get<Label>("label16");
             countdown.Text = "";
+            bool offThread = false;
+            EventHandler check = (sender, e) => offThread |= countdown.InvokeRequired;
+            countdown.TextChanged += check;
             Click("label13");
             during?.Invoke();
             Assert.True(Until(() => countdown.Text.EndsWith("分"), 20000));
+            countdown.TextChanged -= check;
+            Assert.False(offThread); // the countdown ticks on the form's thread
             return countdown.Text;
         }
 
@@ -49,6 +54,16 @@ namespace NewConcept.Tests
             int scored = (int)JObject.Parse(Web(records))["size"];
             Click("label13");
             Assert.Equal("Hello, I am Tom.", Get<Label>("label8").Text);
+            // 听原音 returns at once and pauses the video after the sentence (0.5 to 2.9 s)
+            AxWMPLib.AxWindowsMediaPlayer video = Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer1");
+            DateTime clicked = DateTime.Now;
+            Click("label17");
+            Assert.True(DateTime.Now - clicked < TimeSpan.FromSeconds(1));
+            Assert.True(Until(() => video.Ctlcontrols.currentPosition > 2.9, 5000));
+            Pump(200);
+            double paused = video.Ctlcontrols.currentPosition;
+            Pump(300);
+            Assert.Equal(paused, video.Ctlcontrols.currentPosition);
             Mic(0);
             Assert.Equal("0分", Dub());
             Assert.True(File.Exists(Path.Combine(Dir, "audio", "205001_1_1.wav")));
@@ -61,6 +76,9 @@ namespace NewConcept.Tests
             Click("label17");
             Assert.EndsWith("205001_2_1.wav", player.URL);
             Click("label18");
+            System.Timers.Timer first = Get<System.Timers.Timer>("time");
+            Click("label18");
+            Assert.False(first.Enabled); // a second preview stops the first
             Assert.Equal("准确度：70%", Get<Label>("label21").Text);
             Assert.Equal("完整度：67%", Get<Label>("label22").Text);
             Assert.Equal("流畅度：86%", Get<Label>("label23").Text);

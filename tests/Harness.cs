@@ -34,7 +34,7 @@ namespace NewConcept.Tests
             login.username = "";
             login.vipstatus = "0";
             Net.Seen.Clear();
-            Net.AvatarDown = false;
+            Net.Down = null;
             File.Copy(Path.Combine(Dir, "newconcept.template.db"), Path.Combine(Dir, "newconcept.db"), true);
             foreach (string d in new[] { "audio", "save" })
             {
@@ -169,15 +169,15 @@ namespace NewConcept.Tests
             return sqlitehelper.GetDataTable(sqlitehelper.connStr, System.Data.CommandType.Text, sql).Rows.Cast<System.Data.DataRow>().Select(r => r[0]).FirstOrDefault();
         }
 
-        /// <summary>Requests to the avatar and update hosts pass through here: each is noted, and avatars fail while AvatarDown is set.</summary>
+        /// <summary>Requests to the avatar, update and scoring hosts pass through here: each is noted, and those to the host named Down fail.</summary>
         public class Net : IWebRequestCreate
         {
             public static readonly List<string> Seen = new List<string>();
-            public static bool AvatarDown;
+            public static string Down;
 
             static Net()
             {
-                foreach (string prefix in new[] { "http://avatar.example/", "http://speech.example/", "https://speech.example/" })
+                foreach (string prefix in new[] { "http://avatar.example/", "http://speech.example/", "https://speech.example/", "https://ai.speech-eval.example/" })
                 {
                     WebRequest.RegisterPrefix(prefix, new Net());
                 }
@@ -186,7 +186,7 @@ namespace NewConcept.Tests
             public WebRequest Create(Uri uri)
             {
                 lock (Seen) Seen.Add(uri.AbsoluteUri);
-                if (AvatarDown && uri.Host == "avatar.example") throw new WebException("unreachable");
+                if (uri.Host == Down) throw new WebException("unreachable");
                 return WebRequest.CreateDefault(uri);
             }
         }

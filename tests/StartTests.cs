@@ -39,7 +39,7 @@ namespace NewConcept.Tests
             Form.Dispose();
 
             // an unreachable avatar does not stop the login
-            Net.AvatarDown = true;
+            Net.Down = "avatar.example";
             Open();
             Assert.Equal("xiaoming", Get<Label>("label20").Text);
             Assert.Equal("退出登录", Get<Button>("button9").Text);
@@ -85,7 +85,7 @@ namespace NewConcept.Tests
             Click(Get<TableLayoutPanel>("tableLayoutPanel1").Controls.OfType<Label>().ElementAt(3));
             Assert.Equal("体验结束，请充值VIP", Boxes.Last());
 
-            Net.AvatarDown = true;
+            Net.Down = "avatar.example";
             LogIn("xiaohong", "654321");
             Assert.Equal("xiaohong", Get<Label>("label20").Text);
             Assert.Equal("退出登录", Get<Button>("button9").Text);

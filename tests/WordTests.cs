@@ -172,6 +172,14 @@ namespace NewConcept.Tests
             Pump(3500);
             Assert.Equal(2, Boxes.Count);
             Assert.Equal("two", Get<Label>("label74").Text);
+
+            // the scoring service cannot be reached: a message, no score, and 录音 again
+            Net.Down = "ai.speech-eval.example";
+            Click("label82");
+            Click("label82");
+            Assert.Equal("加载错误，请稍后！", Boxes.Last());
+            Assert.Equal("录音", Get<Label>("label82").Text);
+            Assert.False(Get<Label>("label42").Visible);
             Click("label32");
             Assert.False(Get<Panel>("panel9").Visible);
         }
