@@ -35,6 +35,11 @@ namespace NewConcept
         private void label40_Click(object sender, EventArgs e)
         {
             Label label = (Label)sender;
+            // A question is answered once: later clicks on its options record nothing.
+            if (IDlabel40_Click != 0)
+            {
+                return;
+            }
             Label lableNext = new Label();
             lableNext.AutoSize = false;
             lableNext.TabIndex = 0;
@@ -166,6 +171,8 @@ namespace NewConcept
                     catch
                     {
                         Console.WriteLine("插入失败");
+                        label43.Name = "收藏";
+                        label43.Image = Image.FromFile(Application.StartupPath + @"/image/wsc1.png");
                     }
                 }
                 else
@@ -344,6 +351,11 @@ namespace NewConcept
             {
                 myVideoPage = (int)joMyVideo["count"] / 5 + 1;
             }
+            // A delete can leave the page shown past the last one.
+            if (myVideoPageNow > myVideoPage && myVideoPage > 0)
+            {
+                myVideoPageNow = myVideoPage;
+            }
             showMyVideo();
 
         }
@@ -521,7 +533,15 @@ namespace NewConcept
                     axWindowsMediaPlayer1.settings.mute = true;
                     axWindowsMediaPlayer1.Ctlcontrols.play();
                     Console.WriteLine("path---" + path);
+                    // An earlier preview or draft replay stops first; this one ticks on the
+                    // form's thread, as playDraftBoxAudio drives the players and the counter i.
+                    if (timePlay != null)
+                    {
+                        timePlay.Close();
+                    }
                     time = new System.Timers.Timer();
+                    timePlay = time;
+                    time.SynchronizingObject = this;
                     time.Start();
                     time.Interval = 100;
                     time.Elapsed += new System.Timers.ElapsedEventHandler(playDraftBoxAudio);

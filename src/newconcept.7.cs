@@ -189,21 +189,15 @@ namespace NewConcept
                     string path = Application.StartupPath + "/image/listen2.png";
                     picture.Image = Image.FromFile(path);
                     axWindowsMediaPlayer1.settings.mute = false;//取消静音
-                    // The loop exits only once currentPosition passes end, so end must be
-                    // reachable after start. It then pauses the player and restores the idle icon.
+                    // Once currentPosition passes end, the player pauses and the idle icon comes
+                    // back.
                     axWindowsMediaPlayer1.Ctlcontrols.currentPosition = start;
                     axWindowsMediaPlayer1.Ctlcontrols.play();
-                    while (true)
+                    pauseAtEnd(axWindowsMediaPlayer1, end, () =>
                     {
-                        if (axWindowsMediaPlayer1.Ctlcontrols.currentPosition > end)
-                        {
-                            axWindowsMediaPlayer1.Ctlcontrols.pause();
-                            string path3 = Application.StartupPath + "/image/listen.png";
-                            picture.Image = Image.FromFile(path3);
-                            break;
-                        }
-
-                    }
+                        string path3 = Application.StartupPath + "/image/listen.png";
+                        picture.Image = Image.FromFile(path3);
+                    });
                 };
 
                 //单句录音
@@ -242,12 +236,12 @@ namespace NewConcept
                         // These are MCI command strings. Every recording, here and on the
                         // single-sentence page, uses the alias "movie". Closing it first releases
                         // any recording left open before a new one is opened under that name.
-                        mciReplacement("set wave bitpersample 128");
-                        mciReplacement("set wave samplespersec 8000");
-                        mciReplacement("set wave channels 2");
-                        mciReplacement("set wave format tag pcm");
                         mciReplacement("close movie");
                         mciReplacement("open new type WAVEAudio alias movie");
+                        mciReplacement("set movie bitspersample 16");
+                        mciReplacement("set movie samplespersec 8000");
+                        mciReplacement("set movie channels 2");
+                        mciReplacement("set movie format tag pcm");
                         mciReplacement("record movie");
                         // The control's Name doubles as the toggle state. "录音" means the next
                         // click starts recording. "评测" means a recording is open and the next
@@ -341,7 +335,7 @@ namespace NewConcept
                                 };
                                 //显示单句评测得分
                                 Label labelScore=new Label();
-                                labelSen.AutoSize = true;
+                                labelScore.AutoSize = true;
                                 
                                 labelScore.BackColor = Color.White;
                                 labelScore.TextAlign = ContentAlignment.MiddleCenter;
@@ -455,11 +449,20 @@ namespace NewConcept
 
                     //服务器的文件
                     string url1= "http://ai.learning.example/management/getVoaTestRecord.jsp?userId="+login.uid+"&newstype=juniorEnglish&newsid="+newsID;
-                    string jsonStr1 = HttpUtils.Get(url1, Encoding.GetEncoding("utf-8"));
+                    // Offline, or with no size in the reply, the server lists nothing.
+                    string jsonStr1 = "";
+                    try
+                    {
+                        jsonStr1 = HttpUtils.Get(url1, Encoding.GetEncoding("utf-8"));
+                    }
+                    catch (System.Net.WebException ex)
+                    {
+                        Console.WriteLine(ex);
+                    }
                     JObject jo1 = HttpUtils.str_to_json(jsonStr1);
                     Console.WriteLine("jo---" + jo1);
-                    Console.WriteLine("size---" + jo1["size"]);
-                    int size = (int)jo1["size"];
+                    Console.WriteLine("size---" + jo1?["size"]);
+                    int size = (int?)jo1?["size"] ?? 0;
                     bool findSuccess = false;
                     string aUrl = null;
                     // size sets how many entries of data are checked. The first entry whose paraid
@@ -535,16 +538,8 @@ namespace NewConcept
             axWindowsMediaPlayer1.settings.mute = false;//取消静音
             axWindowsMediaPlayer1.Ctlcontrols.currentPosition = start;
             axWindowsMediaPlayer1.Ctlcontrols.play();
-            while (true)
-            {
-                // The loop exits only once currentPosition passes the current page's end time.
-                if (axWindowsMediaPlayer1.Ctlcontrols.currentPosition > end)
-                {
-                    axWindowsMediaPlayer1.Ctlcontrols.pause();
-                    break;
-                }
-
-            }
+            // Pauses once currentPosition passes the current page's end time.
+            pauseAtEnd(axWindowsMediaPlayer1, end, null);
             Console.WriteLine("start--" + start);
             Console.WriteLine("end--" + end);
         }

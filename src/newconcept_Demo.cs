@@ -74,6 +74,7 @@ namespace NewConcept
             int count = db.Rows.Count;  //获取行数
             fillCount = count;
             this.tableLayoutPanel5.Controls.Clear();
+            this.tableLayoutPanel5.CellPaint -= this.tableLayoutPanel5_CellPaint;
             this.tableLayoutPanel5.CellPaint += this.tableLayoutPanel5_CellPaint;
             for (int i = 0; i < count; i++)
             {
@@ -347,6 +348,7 @@ namespace NewConcept
             result = (int)jsonObjectch["result"];
             this.tableLayoutPanel6.Controls.Clear();
             fillCount = result;
+            this.tableLayoutPanel6.CellPaint -= this.tableLayoutPanel6_CellPaint;
             this.tableLayoutPanel6.CellPaint += this.tableLayoutPanel6_CellPaint;
             // Each entry adds six controls in the order rank, avatar, name, score, average, dub
             // count. The grid places them by that order, so labelNameSen is deliberately added

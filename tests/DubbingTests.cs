@@ -41,6 +41,23 @@ namespace NewConcept.Tests
             return countdown.Text;
         }
 
+        /// <summary>Clicks each at once (no click waits for its sentence), then sees the video pause after end.</summary>
+        void PlaysSentence(double end, params Control[] plays)
+        {
+            AxWMPLib.AxWindowsMediaPlayer video = Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer1");
+            foreach (Control play in plays)
+            {
+                DateTime clicked = DateTime.Now;
+                Click(play);
+                Assert.True(DateTime.Now - clicked < TimeSpan.FromSeconds(1));
+            }
+            Assert.True(Until(() => video.Ctlcontrols.currentPosition > end, 5000));
+            Pump(200);
+            double paused = video.Ctlcontrols.currentPosition;
+            Pump(300);
+            Assert.Equal(paused, video.Ctlcontrols.currentPosition);
+        }
+
         [Fact]
         public void J8_DubScoresRecordingAndPreviews()
         {
@@ -55,15 +72,7 @@ namespace NewConcept.Tests
             Click("label13");
             Assert.Equal("Hello, I am Tom.", Get<Label>("label8").Text);
             // 听原音 returns at once and pauses the video after the sentence (0.5 to 2.9 s)
-            AxWMPLib.AxWindowsMediaPlayer video = Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer1");
-            DateTime clicked = DateTime.Now;
-            Click("label17");
-            Assert.True(DateTime.Now - clicked < TimeSpan.FromSeconds(1));
-            Assert.True(Until(() => video.Ctlcontrols.currentPosition > 2.9, 5000));
-            Pump(200);
-            double paused = video.Ctlcontrols.currentPosition;
-            Pump(300);
-            Assert.Equal(paused, video.Ctlcontrols.currentPosition);
+            PlaysSentence(2.9, Get<Control>("label17"));
             Mic(0);
             Assert.Equal("0分", Dub());
             Assert.True(File.Exists(Path.Combine(Dir, "audio", "205001_1_1.wav")));
@@ -151,6 +160,8 @@ namespace NewConcept.Tests
             Assert.Equal("   3.  Nice to meet you.", rows[6].Controls[0].Text);
 
             Control[] buttons = rows[8].Controls.Cast<Control>().ToArray();
+            // 播放 on a row and in the header returns at once; the video pauses after the header's sentence
+            PlaysSentence(2.9, buttons[2], Get<Control>("label136"));
             Click(buttons[4]);
             Click("label134");
             Assert.Equal(new[] { "请先进行评测！", "请先进行评测！" }, Boxes);
@@ -166,6 +177,11 @@ namespace NewConcept.Tests
             Click("label135");
             Click("label135");
             Assert.Equal(row, File.ReadAllBytes(file));
+            // offline, a row's 回听 plays its local recording
+            Net.Down = "ai.learning.example";
+            Click(second[4]);
+            Assert.EndsWith("205001_2_1.wav", Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer2").URL);
+            Net.Down = null;
             Click("label134");
             Assert.EndsWith("205001_1_1.wav", Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer2").URL);
 

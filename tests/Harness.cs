@@ -169,7 +169,7 @@ namespace NewConcept.Tests
             return sqlitehelper.GetDataTable(sqlitehelper.connStr, System.Data.CommandType.Text, sql).Rows.Cast<System.Data.DataRow>().Select(r => r[0]).FirstOrDefault();
         }
 
-        /// <summary>Requests to the avatar, update and scoring hosts pass through here: each is noted, and those to the host named Down fail.</summary>
+        /// <summary>Requests to the avatar, update, scoring and recordings hosts pass through here: each is noted, and those to the host named Down fail.</summary>
         public class Net : IWebRequestCreate
         {
             public static readonly List<string> Seen = new List<string>();
@@ -177,7 +177,7 @@ namespace NewConcept.Tests
 
             static Net()
             {
-                foreach (string prefix in new[] { "http://avatar.example/", "http://speech.example/", "https://speech.example/", "https://ai.speech-eval.example/" })
+                foreach (string prefix in new[] { "http://avatar.example/", "http://speech.example/", "https://speech.example/", "https://ai.speech-eval.example/", "http://ai.learning.example/" })
                 {
                     WebRequest.RegisterPrefix(prefix, new Net());
                 }

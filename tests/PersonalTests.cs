@@ -121,6 +121,9 @@ namespace NewConcept.Tests
             Click("label51");
             Assert.StartsWith((string)Db("SELECT titleCn FROM voa WHERE voaId=205001") + "\r\n进度：3/3", Items().Single().Text);
             Click(Items()[0]);
+            System.Timers.Timer first = Get<System.Timers.Timer>("time");
+            Click(Items()[0]);
+            Assert.False(first.Enabled); // opened again, the draft's first replay stops
             Assert.EndsWith("/205/205001.mp3", Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer2").URL);
             Assert.True(Until(() => (Get<AxWMPLib.AxWindowsMediaPlayer>("axWindowsMediaPlayer3").URL ?? "").Contains(folder), 5000));
             Click(DeleteIcon(0));

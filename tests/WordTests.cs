@@ -30,9 +30,10 @@ namespace NewConcept.Tests
             return Get<TableLayoutPanel>(panel).Controls.OfType<Label>().Select(l => l.Text).ToArray();
         }
 
-        /// <summary>Answers every question of unit 1 of the open book, the first `wrong` of them wrongly.</summary>
-        void Challenge(int wrong, int book = 205)
+        /// <summary>Answers every question of unit 1 of the open book, the first `wrong` of them wrongly (with `again`, then clicks another option too); returns the answers given.</summary>
+        string[] Challenge(int wrong, int book = 205, bool again = false)
         {
+            var given = new System.Collections.Generic.List<string>();
             Click("label29");
             TableLayoutPanel quiz = Get<TableLayoutPanel>("tableLayoutPanel16");
             long count = (long)Db("SELECT COUNT(1) FROM talk_show_words WHERE book_id=" + book + " AND unit_id=1");
@@ -43,10 +44,14 @@ namespace NewConcept.Tests
                 Assert.Equal((string)Db("SELECT word FROM talk_show_words WHERE book_id=" + book + " AND unit_id=1 LIMIT " + q + ",1"), rows[0].Text);
                 Label right = Get<Label>("labelExp1");
                 Assert.Contains(right, rows);
-                Click(q < wrong ? rows.Skip(1).First(l => l.Text != right.Text) : right);
+                Label answer = q < wrong ? rows.Skip(1).First(l => l.Text != right.Text) : right;
+                given.Add(answer.Text);
+                Click(answer);
+                if (again) Click(rows.Skip(1).First(l => l.Text != answer.Text));
                 Assert.Equal(q + 1 + "/" + count, Get<Label>("label40").Text);
                 Click(quiz.Controls.OfType<Label>().Last());
             }
+            return given.ToArray();
         }
 
         [Fact]
@@ -211,10 +216,12 @@ namespace NewConcept.Tests
             Click("button3");
             Click("pictureBox9");
             Click(Unit(1));
-            Challenge(0, 206);
+            // another option clicked after each answer changes nothing
+            string[] given = Challenge(0, 206, true);
             Assert.Equal("恭喜您成功闯过1关，共学习单词2个", Boxes[2]);
             held = JObject.Parse(Web("http://daxue.quabetix.cn/ecollege/getExamDetailNew.jsp?uid=928&lesson=206"));
             Assert.Equal(new[] { "1", "2" }, held["dataRight"].Select(e => (string)e["TestId"]));
+            Assert.Equal(given, held["dataRight"].Select(e => (string)e["userAnswer"]));
             Assert.Empty(held["dataWrong"]);
 
             Click("label29");
