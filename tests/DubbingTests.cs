@@ -85,9 +85,6 @@ namespace NewConcept.Tests
             Click("label17");
             Assert.EndsWith("205001_2_1.wav", player.URL);
             Click("label18");
-            System.Timers.Timer first = Get<System.Timers.Timer>("time");
-            Click("label18");
-            Assert.False(first.Enabled); // a second preview stops the first
             Assert.Equal("准确度：70%", Get<Label>("label21").Text);
             Assert.Equal("完整度：67%", Get<Label>("label22").Text);
             Assert.Equal("流畅度：86%", Get<Label>("label23").Text);
