@@ -250,7 +250,7 @@ namespace NewConcept
             Console.WriteLine("执行完毕");
             label17.Text = "听录音";
             label17.Show();
-            this.Invoke(new Action(label18.Show));
+            label18.Show();
 
         }
 
