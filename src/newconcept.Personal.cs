@@ -36,7 +36,7 @@ namespace NewConcept
         {
             Label label = (Label)sender;
             // A question is answered once: later clicks on its options record nothing.
-            if (IDlabel40_Click != 0)
+            if (answerCount != 0)
             {
                 return;
             }
@@ -55,7 +55,7 @@ namespace NewConcept
             lableNext.Click += new System.EventHandler(this.label29_Click);
             lableNext.Cursor = Cursors.Hand;
 
-            if (IDlabel40_Click == 0 && countWord < jooNums)
+            if (answerCount == 0 && countWord < jooNums)
             {
                 if (label.Text.Equals(labelExp1.Text))
                 {
@@ -63,7 +63,7 @@ namespace NewConcept
                     Console.WriteLine("答对了");
                     trueNums = trueNums + 1;
                     tableLayoutPanel16.Controls.Add(lableNext);
-                    yos = 1;
+                    answerResult = 1;
                 }
                 else
                 {
@@ -72,11 +72,11 @@ namespace NewConcept
                     Console.WriteLine("答错了");
                     falseNums = falseNums + 1;
                     tableLayoutPanel16.Controls.Add(lableNext);
-                    yos = 0;
+                    answerResult = 0;
                 }
-                IDlabel40_Click = IDlabel40_Click + 1;
+                answerCount = answerCount + 1;
             }
-            else if (IDlabel40_Click == 0 && countWord == jooNums)
+            else if (answerCount == 0 && countWord == jooNums)
             {
                 if (label.Text.Equals(labelExp1.Text))
                 {
@@ -85,7 +85,7 @@ namespace NewConcept
                     trueNums = trueNums + 1;
                     lableNext.Text = "完成";
                     tableLayoutPanel16.Controls.Add(lableNext);
-                    yos = 1;
+                    answerResult = 1;
                 }
                 else
                 {
@@ -95,9 +95,9 @@ namespace NewConcept
                     falseNums = falseNums + 1;
                     lableNext.Text = "完成";
                     tableLayoutPanel16.Controls.Add(lableNext);
-                    yos = 0;
+                    answerResult = 0;
                 }
-                IDlabel40_Click = IDlabel40_Click + 1;
+                answerCount = answerCount + 1;
             }
 
             Console.WriteLine("unitID---" + unitID);
@@ -106,7 +106,7 @@ namespace NewConcept
             Console.WriteLine("label.Text---" + label.Text);
 
             Dictionary<string, object> jo = new Dictionary<string, object>();
-            jo.Add("AnswerResut", yos);
+            jo.Add("AnswerResut", answerResult);
             jo.Add("BeginTime", date);
             jo.Add("Category", "单词闯关");
             jo.Add("LessonId", unitID);

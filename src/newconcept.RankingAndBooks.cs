@@ -69,7 +69,7 @@ namespace NewConcept
             System.Console.WriteLine(sql);
             DataTable db = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, sql.ToString(), null);
             string json = sqlitehelper.ToJson(db, "data");
-            JObject daa = NewConcept.common.HttpUtils.str_to_json(json);
+            JObject jo = NewConcept.common.HttpUtils.str_to_json(json);
 
             int count = db.Rows.Count;  //获取行数
             fillCount = count;
@@ -88,7 +88,7 @@ namespace NewConcept
                 label1.TextAlign = ContentAlignment.MiddleLeft;
                 // Name keeps the raw word because the delete handler below uses it as the key,
                 // while Text carries the numbering.
-                label1.Name = (string)daa["data"][i]["word"];
+                label1.Name = (string)jo["data"][i]["word"];
                 ToolTip tip = new ToolTip();
                 tip.AutoPopDelay = 1000;
                 tip.ShowAlways = true;
@@ -121,7 +121,7 @@ namespace NewConcept
                 };
                 // Numbering continues across pages. For example, the first word on page 2 is
                 // labelled "11.".
-                label1.Text = ((this.newWordPageNow - 1) * 10 + i + 1).ToString() + "." + (string)daa["data"][i]["word"];
+                label1.Text = ((this.newWordPageNow - 1) * 10 + i + 1).ToString() + "." + (string)jo["data"][i]["word"];
                 this.tableLayoutPanel5.Controls.Add(label1);
                 Label labelpron = new Label();
                 labelpron.Anchor = AnchorStyles.None;
@@ -131,10 +131,10 @@ namespace NewConcept
                 labelpron.Size = new Size(235, 50);
                 labelpron.TabIndex = 0;
                 labelpron.TextAlign = ContentAlignment.MiddleLeft;
-                labelpron.Name = (string)daa["data"][i]["pron"];
+                labelpron.Name = (string)jo["data"][i]["pron"];
                 // Pronunciations are stored URL-encoded and are decoded as UTF-8 before display.
                 // An empty value shows no brackets at all.
-                string pron = System.Web.HttpUtility.UrlDecode((string)daa["data"][i]["pron"], System.Text.Encoding.UTF8);
+                string pron = System.Web.HttpUtility.UrlDecode((string)jo["data"][i]["pron"], System.Text.Encoding.UTF8);
                 System.Console.WriteLine("str---" + pron);
                 if (pron.Length == 0)
                 {
@@ -161,7 +161,7 @@ namespace NewConcept
                 System.Console.WriteLine(label2);
                 // The Chinese meaning is kept in Name rather than Text, and label32_Click is wired
                 // to receive it.
-                label2.Name = (string)daa["data"][i]["word_cn"];
+                label2.Name = (string)jo["data"][i]["word_cn"];
                 this.tableLayoutPanel5.Controls.Add(label2);
             }
         }
@@ -229,7 +229,7 @@ namespace NewConcept
             // The ranking needs a login, which is known by login.status being exactly "success".
             if (login.status.Equals("success"))//判断是否登录，1.成功登录
             {
-                this.label53_1Click(sender, e);
+                this.showTodayRanking(sender, e);
             }
             else
             {
@@ -241,7 +241,7 @@ namespace NewConcept
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void label53_1Click(object sender, EventArgs e)
+        private void showTodayRanking(object sender, EventArgs e)
         {
             // Changing SelectedItem can raise comboBox4_SelectedIndexChanged, which loads the same
             // daily ranking again.

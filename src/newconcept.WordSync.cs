@@ -26,16 +26,16 @@ namespace NewConcept
             sqlitehelper.ExecuteNonQuery(sqlitehelper.connStr, CommandType.Text, sql2, null);
             // The sign uses the local calendar day, so it changes at local midnight.
             String datex = DateTime.Now.ToString("yyyy-MM-dd");
-            System.Security.Cryptography.MD5 md51 = new MD5CryptoServiceProvider();
+            System.Security.Cryptography.MD5 md5 = new MD5CryptoServiceProvider();
             // The literal carries, in order, the mode, TestMode and appId values sent in the query
             // below; keep them in step if either side changes.
-            String signssss1 = uid + series + "2W100" + datex;
-            byte[] bybytesssss1 = Encoding.Default.GetBytes(signssss1.Trim());
-            byte[] bysssss1 = md51.ComputeHash(bybytesssss1);
+            String signText = uid + series + "2W100" + datex;
+            byte[] signBytes = Encoding.Default.GetBytes(signText.Trim());
+            byte[] signHash = md5.ComputeHash(signBytes);
             // Gives 32 lowercase hex characters with the dashes removed.
-            String signsss1 = BitConverter.ToString(bysssss1).Replace("-", "").ToLower();
-            Console.WriteLine("sign---" + signsss1);
-            String path1 = "http://daxue.quabetix.cn/ecollege/getExamDetailNew.jsp?appId=100&uid=" + login.uid + "&lesson=" + series + "&TestMode=W&mode=2&sign="+signsss1+"&format=json";
+            String sign = BitConverter.ToString(signHash).Replace("-", "").ToLower();
+            Console.WriteLine("sign---" + sign);
+            String path1 = "http://daxue.quabetix.cn/ecollege/getExamDetailNew.jsp?appId=100&uid=" + login.uid + "&lesson=" + series + "&TestMode=W&mode=2&sign="+sign+"&format=json";
             JObject json8 = HttpUtils.str_to_json(HttpUtils.Get(path1, Encoding.GetEncoding("utf-8")));
             Console.WriteLine("joPass---" + json8);
             if ((int)json8["result"] == 1)

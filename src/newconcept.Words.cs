@@ -30,8 +30,8 @@ namespace NewConcept
             // The offset comes from the page asked for, kept in wordPageNow for both pager
             // handlers. Page 3 gives LIMIT 20,10, i.e. rows 21 to 30.
             DataTable data = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, sel.ToString(), null);
-            String newVocational = sqlitehelper.ToJson(data, "data");
-            JObject jooNews = HttpUtils.str_to_json(newVocational);
+            String json = sqlitehelper.ToJson(data, "data");
+            JObject jooNews = HttpUtils.str_to_json(json);
             int nums = data.Rows.Count;
             fillCount = nums;
             tableLayoutPanel14.Controls.Clear();
@@ -581,7 +581,7 @@ namespace NewConcept
             Console.WriteLine(jooPassNums);
             // The sentence scored is the English example on the current card, read from
             // lableNext4.
-            string sectence = this.lableNext4.Text;
+            string sentence = this.lableNext4.Text;
             string file = path + @"\1.wav";
             string type = "juniorEnglish";
             string userId = login.uid;
@@ -596,7 +596,7 @@ namespace NewConcept
             int timeout = 30000;
 
             Dictionary<String, String> parameters = new Dictionary<string, string>();
-            parameters.Add("sentence", sectence);
+            parameters.Add("sentence", sentence);
             parameters.Add("type", type);
             parameters.Add("userId", userId);
             parameters.Add("newsId", newsId);
@@ -907,7 +907,7 @@ namespace NewConcept
                 }
 
             }
-            this.IDlabel40_Click = 0;
+            this.answerCount = 0;
         }
        
     }

@@ -163,7 +163,7 @@ namespace NewConcept
         int fillCount;
         int currentPage = 1;
         int countWord = 0;
-        int IDlabel40_Click = 0;
+        int answerCount = 0;
         int trueNums = 0;
         int falseNums = 0;
         Label lableNext1;
@@ -176,7 +176,7 @@ namespace NewConcept
         string shareUrl;
         string shareScore;
         Label labelExp1;
-        int yos;
+        int answerResult;
 
         //正在背诵
         string currentWord;
@@ -633,7 +633,7 @@ namespace NewConcept
         }
         #endregion
 
-        public static bool DeownloadFile1(string sourceFile, string desFile, ProgressBar prog, System.Windows.Forms.Label label1)
+        public static bool DownloadFile(string sourceFile, string desFile, ProgressBar prog, System.Windows.Forms.Label label1)
         {
             float value = 0;
             bool fileBool = false;
