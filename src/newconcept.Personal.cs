@@ -471,7 +471,7 @@ namespace NewConcept
             selSql = selSql + ((pageDraftNow - 1) * 5) + ",5";
 
             Console.WriteLine(selSql);
-            DataTable dt = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, selSql.ToString(), null);
+            DataTable dt = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, selSql, null);
 
             string json = sqlitehelper.ToJson(dt, "data");
             JObject jo = common.HttpUtils.str_to_json(json);
@@ -518,8 +518,7 @@ namespace NewConcept
                     pictureBox18_Click_1(null, null);
                     panel1.Show();
                     dubID = voaID;
-                    List<double> aa = new System.Collections.Generic.List<double>(Array.ConvertAll<string, double>(start.Split(','), (s) => double.Parse(s)));
-                    doubleDraftBoxList = aa;
+                    doubleDraftBoxList = new List<double>(Array.ConvertAll<string, double>(start.Split(','), (s) => double.Parse(s)));
                     draftBoxFile = file;
                     //先打开声音
                     axWindowsMediaPlayer2.Ctlcontrols.pause();

@@ -30,7 +30,7 @@ namespace NewConcept
             // COUNT(1) always returns exactly one row, even when the table is empty.
             string num_sql = "SELECT COUNT(1) AS num FROM newword";
             System.Console.WriteLine(num_sql);
-            DataTable num_dtable = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, num_sql.ToString(), null);
+            DataTable num_dtable = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, num_sql, null);
             string json_num = sqlitehelper.ToJson(num_dtable, "data");
             JObject jo_num = NewConcept.common.HttpUtils.str_to_json(json_num);
             int num = (int)jo_num["data"][0]["num"];
@@ -67,7 +67,7 @@ namespace NewConcept
             // must be 1 or more, or the offset goes negative.
             String sql = "SELECT * FROM newword  LIMIT " + ((this.newWordPageNow - 1) * 10).ToString() + ",10";
             System.Console.WriteLine(sql);
-            DataTable db = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, sql.ToString(), null);
+            DataTable db = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, sql, null);
             string json = sqlitehelper.ToJson(db, "data");
             JObject jo = NewConcept.common.HttpUtils.str_to_json(json);
 

@@ -29,7 +29,7 @@ namespace NewConcept
             Console.WriteLine(sel);
             // The offset comes from the page asked for, kept in wordPageNow for both pager
             // handlers. Page 3 gives LIMIT 20,10, i.e. rows 21 to 30.
-            DataTable data = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, sel.ToString(), null);
+            DataTable data = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, sel, null);
             String json = sqlitehelper.ToJson(data, "data");
             JObject jooNews = HttpUtils.str_to_json(json);
             int nums = data.Rows.Count;
@@ -216,7 +216,7 @@ namespace NewConcept
             //判断是否已经收藏
             string sel = "SELECT COUNT(1) AS num FROM newword WHERE word = @word";
             Console.WriteLine(sel);
-            DataTable data = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, sel.ToString(), new SQLiteParameter[] { new SQLiteParameter("@word", (string)jooWords["data"][0]["word"]) });
+            DataTable data = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, sel, new SQLiteParameter[] { new SQLiteParameter("@word", (string)jooWords["data"][0]["word"]) });
             String newJson = sqlitehelper.ToJson(data, "data");
             JObject jooj = HttpUtils.str_to_json(newJson);
             Console.WriteLine(jooj);
@@ -280,7 +280,7 @@ namespace NewConcept
                 
                 string sel = "SELECT COUNT(1) AS num FROM newword WHERE word = @word";
                 Console.WriteLine(sel);
-                DataTable data = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, sel.ToString(), new SQLiteParameter[] { new SQLiteParameter("@word", (string)jooWords["data"][currentPage]["word"]) });
+                DataTable data = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, sel, new SQLiteParameter[] { new SQLiteParameter("@word", (string)jooWords["data"][currentPage]["word"]) });
                 String newJson = sqlitehelper.ToJson(data, "data");
                 JObject jooj = HttpUtils.str_to_json(newJson);
                 int num = (int)jooj["data"][0]["num"];
@@ -332,7 +332,7 @@ namespace NewConcept
                 this.label36.Text = currentPage + "/" + jooNums;
                 string sel = "SELECT COUNT(1) AS num FROM newword WHERE word = @word";
                 Console.WriteLine(sel);
-                DataTable data = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, sel.ToString(), new SQLiteParameter[] { new SQLiteParameter("@word", (string)jooWords["data"][currentPage-1]["word"]) });
+                DataTable data = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, sel, new SQLiteParameter[] { new SQLiteParameter("@word", (string)jooWords["data"][currentPage-1]["word"]) });
                 String newJson = sqlitehelper.ToJson(data, "data");
                 JObject jooj = HttpUtils.str_to_json(newJson);
                 int num = (int)jooj["data"][0]["num"];
@@ -821,7 +821,7 @@ namespace NewConcept
             // the correct one, so it can appear twice.
             string sel = "SELECT def FROM voa_word ORDER BY RANDOM() LIMIT 3";
             Console.WriteLine(sel);
-            DataTable data = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, sel.ToString(), null);
+            DataTable data = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, sel, null);
             String newExp = sqlitehelper.ToJson(data, "data");
             JObject jooExp = HttpUtils.str_to_json(newExp);
             Console.WriteLine(jooExp);

@@ -472,7 +472,7 @@ namespace NewConcept
 
         public newconcept()
         {
-            AutoUpdater.Start("https://speech.example/data/newconcept/PrimaryEnglish.xml", (Assembly)null);
+            AutoUpdater.Start("https://speech.example/data/newconcept/PrimaryEnglish.xml", null);
             InitializeComponent();
         }
         #endregion
@@ -531,7 +531,7 @@ namespace NewConcept
             y = this.Height;
 
             string strLogin = "SELECT loginName,password FROM userLogin";
-            DataTable dtLogin = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, strLogin.ToString(), null);
+            DataTable dtLogin = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, strLogin, null);
             Console.WriteLine("dtLoginstr---" + dtLogin.ToString());
             if (dtLogin.Rows.Count != 0)
             {
@@ -544,14 +544,14 @@ namespace NewConcept
                 }
                 else
                 {
-                    url = logininfo.Split('\\')[0].ToString();
-                    name = logininfo.Split('\\')[1].ToString();
-                    vip = logininfo.Split('\\')[2].ToString();
-                    jiFen = logininfo.Split('\\')[3].ToString();
-                    string email = logininfo.Split('\\')[4].ToString();
-                    string sex = logininfo.Split('\\')[5].ToString();
-                    uid = logininfo.Split('\\')[6].ToString();
-                    expiretime = logininfo.Split('\\')[7].ToString();
+                    url = logininfo.Split('\\')[0];
+                    name = logininfo.Split('\\')[1];
+                    vip = logininfo.Split('\\')[2];
+                    jiFen = logininfo.Split('\\')[3];
+                    string email = logininfo.Split('\\')[4];
+                    string sex = logininfo.Split('\\')[5];
+                    uid = logininfo.Split('\\')[6];
+                    expiretime = logininfo.Split('\\')[7];
                     #region 头像
                     if (vip.Equals("1"))
                     {
@@ -876,14 +876,12 @@ namespace NewConcept
 
         public static string HttpPostJson(string url, string json)
         {
-            string postUrl = url;
-            string paraUrlCoded = json;
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(postUrl);
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = "POST";
             request.ContentType = "application/json;charset=UTF-8";//必须书JSON格式发送  
             byte[] payload;
             //将Json字符串转化为字节  
-            payload = System.Text.Encoding.UTF8.GetBytes(paraUrlCoded);
+            payload = System.Text.Encoding.UTF8.GetBytes(json);
             //设置请求的ContentLength   
             request.ContentLength = payload.Length;
             Stream writer = request.GetRequestStream();
@@ -893,7 +891,7 @@ namespace NewConcept
             StreamReader sReader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("utf-8"));
             string s = sReader.ReadToEnd();
             response.Close();
-            return s.ToString();
+            return s;
         }
 
 
