@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 """Stand-in for the web services the program calls (sign-in, lesson texts, dubs, comments and
 likes, speech scoring, dictionary, rankings, study group, word-test records, update appcast,
-pictures and media).  See shared standins.md, section 4.  Python 3 standard library + `openssl`.
+pictures and media).  Python 3 standard library + `openssl`.
 
   python3 stubs/server.py PORT [--app-version 1.0.0.0] [--ca-dir DIR]
 

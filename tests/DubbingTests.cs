@@ -7,7 +7,7 @@ using Xunit;
 
 namespace NewConcept.Tests
 {
-    /// <summary>J8 dubbing, J9 publish and save a dub, J13 sentence training.</summary>
+    /// <summary>Dubbing, publish and save a dub, sentence training.</summary>
     public class DubbingTests : Harness, IDisposable
     {
         void IDisposable.Dispose()
@@ -59,7 +59,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J8_DubScoresRecordingAndPreviews()
+        public void DubScoresRecordingAndPreviews()
         {
             Open();
             Click("label13");
@@ -129,7 +129,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J9_PublishAndSaveDub()
+        public void PublishAndSaveDub()
         {
             OpenLesson();
             Click("label13");
@@ -148,7 +148,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J13_SentenceTraining()
+        public void SentenceTraining()
         {
             OpenLesson();
             Click("label132");

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace NewConcept.Tests
 {
-    /// <summary>J6 open a lesson, J7 download, J10 a lesson's dubs, J11 watch/like/comment, J12 more lessons.</summary>
+    /// <summary>Open a lesson, download, a lesson's dubs, watch/like/comment, more lessons.</summary>
     public class LessonTests : Harness
     {
         const string Dubs = "http://voa.lessons.example/voa/UnicomApi?protocol=60001&pageCounts=10&pageNumber=1&voaid=";
@@ -30,7 +30,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J6_OpenLessonOnceAndVipRow()
+        public void OpenLessonOnceAndVipRow()
         {
             Open();
             Answers.Enqueue(DialogResult.Cancel);
@@ -53,7 +53,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J7_DownloadVideo()
+        public void DownloadVideo()
         {
             Open();
             Click(Rows("tableLayoutPanel1")[0]);
@@ -73,7 +73,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J10_LessonDubsRankedAndPaged()
+        public void LessonDubsRankedAndPaged()
         {
             Open();
             Click("label6");
@@ -114,7 +114,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J11_WatchLikeAndComment()
+        public void WatchLikeAndComment()
         {
             Open();
             LogIn("xiaoming", "123456");
@@ -164,7 +164,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J12_MoreLessonsOpen()
+        public void MoreLessonsOpen()
         {
             Open();
             var book = sqlitehelper.GetDataTable(sqlitehelper.connStr, System.Data.CommandType.Text,

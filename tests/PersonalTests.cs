@@ -6,7 +6,7 @@ using Xunit;
 
 namespace NewConcept.Tests
 {
-    /// <summary>J20 ranking, J21 my dubbing, J22 study group and its chat.</summary>
+    /// <summary>Ranking, my dubbing, study group and its chat.</summary>
     public class PersonalTests : Harness
     {
         string[] Texts(string panel)
@@ -26,7 +26,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J20_Ranking()
+        public void Ranking()
         {
             Open();
             Click("label84");
@@ -86,7 +86,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J21_MyDubbing()
+        public void MyDubbing()
         {
             Open();
             Click("button6");
@@ -147,7 +147,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J22_StudyGroupAndChat()
+        public void StudyGroupAndChat()
         {
             Open();
             LogIn("meimei", "666666");

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace NewConcept.Tests
 {
-    /// <summary>J1 start, J2 login, J3 member info, J4 books, J5 paging, J23 window.</summary>
+    /// <summary>Start, login, member info, books, paging, window.</summary>
     public class StartTests : Harness
     {
         string[] Lessons()
@@ -14,7 +14,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J1_StartListsFirstLessonsAndLogsInAgain()
+        public void StartListsFirstLessonsAndLogsInAgain()
         {
             Open();
             TableLayoutPanel list = Get<TableLayoutPanel>("tableLayoutPanel1");
@@ -46,7 +46,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J2_LoginAndLogout()
+        public void LoginAndLogout()
         {
             Open();
             Dialogs[typeof(login)] = f =>
@@ -92,7 +92,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J3_MemberInfo()
+        public void MemberInfo()
         {
             Open();
             Click("label46");
@@ -114,7 +114,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J4_ChooseBook()
+        public void ChooseBook()
         {
             Open();
             Click("button7");
@@ -148,7 +148,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J5_PageLessons()
+        public void PageLessons()
         {
             Open();
             Click("label3");
@@ -166,7 +166,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J23_WindowDragMinimiseCloseAndKeys()
+        public void WindowDragMinimiseCloseAndKeys()
         {
             Open();
             System.Drawing.Point at = Form.Location;

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace NewConcept.Tests
 {
-    /// <summary>J14 word units, J15 a unit's words, J16 word cards, J17 challenge, J18 sync, J19 new words.</summary>
+    /// <summary>Word units, a unit's words, word cards, challenge, sync, new words.</summary>
     public class WordTests : Harness
     {
         Label Unit(int n)
@@ -55,7 +55,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J14_Units()
+        public void Units()
         {
             Words(0);
             Assert.Equal("1年级上（新起点）共22个单词", Get<Label>("label28").Text);
@@ -90,7 +90,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J15_UnitWords()
+        public void UnitWords()
         {
             Db("INSERT INTO word_break VALUES (3, 0, 'x', 'W', 1, '2024-03-01', 205), (4, 1, 'y', 'W', 1, '2024-03-01', 205)");
             Words(1);
@@ -118,7 +118,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J16_Cards()
+        public void Cards()
         {
             Words(1);
             Click("label27");
@@ -190,7 +190,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J17_Challenge()
+        public void ChallengeRecordsResult()
         {
             Words(1);
             Click("label73");
@@ -231,7 +231,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J18_Sync()
+        public void Sync()
         {
             Words(1, "xiaohong", "654321");
             Challenge(0);
@@ -255,7 +255,7 @@ namespace NewConcept.Tests
         }
 
         [Fact]
-        public void J19_NewWords()
+        public void NewWords()
         {
             Db("INSERT INTO newword SELECT word, pron, def, '', Sentence, Sentence_cn FROM talk_show_words WHERE book_id=205 AND unit_id=1");
             Open();
