@@ -75,9 +75,9 @@ namespace NewConcept
                     // row index 3 or 4 brings up the membership prompt instead of the video.
                     if (login.vipstatus == "0" && int.Parse(label.Name) > 2)
                     {
-                        DialogResult resuit = MessageBox.Show("体验结束，请充值VIP", "提示", MessageBoxButtons.OKCancel,
+                        DialogResult dr = MessageBox.Show("体验结束，请充值VIP", "提示", MessageBoxButtons.OKCancel,
                             MessageBoxIcon.Question);
-                        if (resuit == DialogResult.OK) //如果点击“确定”按钮
+                        if (dr == DialogResult.OK) //如果点击“确定”按钮
                         {
                             Process.Start("http://vip.quabetix.cn/");
                         }

@@ -31,7 +31,7 @@ namespace NewConcept
             // handlers. Page 3 gives LIMIT 20,10, i.e. rows 21 to 30.
             DataTable data = sqlitehelper.GetDataTable(sqlitehelper.connStr, CommandType.Text, sel, null);
             String json = sqlitehelper.ToJson(data, "data");
-            JObject jooNews = HttpUtils.str_to_json(json);
+            JObject jooUnitWords = HttpUtils.str_to_json(json);
             int nums = data.Rows.Count;
             fillCount = nums;
             tableLayoutPanel14.Controls.Clear();
@@ -47,9 +47,9 @@ namespace NewConcept
                 labelword.Size = new System.Drawing.Size(270, 50);
                 labelword.TabIndex = 0;
                 labelword.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-                labelword.Name = (string)jooNews["data"][i]["word"];
+                labelword.Name = (string)jooUnitWords["data"][i]["word"];
                 // Numbering continues across pages, so the first row of page 2 shows "11.".
-                labelword.Text = ((wordPageNow - 1) * 10 + i+1).ToString()+"." + jooNews["data"][i]["word"];
+                labelword.Text = ((wordPageNow - 1) * 10 + i+1).ToString()+"." + jooUnitWords["data"][i]["word"];
                 tableLayoutPanel14.Controls.Add(labelword);
                 //红色--字体标记
                 int bid = (wordPageNow - 1) * 10 + i+1;
@@ -76,9 +76,9 @@ namespace NewConcept
                 labelPron.Size = new System.Drawing.Size(235, 50);
                 labelPron.TabIndex = 0;
                 labelPron.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-                String str = HttpUtility.UrlDecode((string)jooNews["data"][i]["pron"], System.Text.Encoding.UTF8);
+                String str = HttpUtility.UrlDecode((string)jooUnitWords["data"][i]["pron"], System.Text.Encoding.UTF8);
                 Console.WriteLine("str---" + str);
-                labelPron.Name = (string)jooNews["data"][i]["pron"];
+                labelPron.Name = (string)jooUnitWords["data"][i]["pron"];
                 // An empty pronunciation shows nothing rather than empty brackets.
                 if (str.Length == 0)
                 {
@@ -106,7 +106,7 @@ namespace NewConcept
                 Console.WriteLine(labelDef);
                 // The definition is kept in Name and Text stays empty, so only the icon shows.
                 // label32_Click handles the click.
-                labelDef.Name = (string)jooNews["data"][i]["def"];
+                labelDef.Name = (string)jooUnitWords["data"][i]["def"];
                 tableLayoutPanel14.Controls.Add(labelDef);
             }
         }
